@@ -1,0 +1,8 @@
+[System.Serializable]
+public enum Bar {
+	Health,
+	Xp,
+	Cargo,
+	Rage,
+	Target,
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+[System.Serializable]
+public enum Behavior {
+	Free,
+	Harvester,
+	Guard,
+	Locked,
+	Turret,
+	Passive,
+}

@@ -1,0 +1,8 @@
+[System.Serializable]
+public enum BlendType {
+	Replace,
+	Additive,
+	Modulate,
+	Nothing,
+	Alpha,
+}

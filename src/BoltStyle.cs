@@ -1,0 +1,21 @@
+[System.Serializable]
+public enum BoltStyle {
+	None,
+	Lightning,
+	Synapse,
+	Spark,
+	BluePlasma,
+	RedPlasma,
+	Trail,
+	LongTail,
+	BlueTail,
+	RedLaser,
+	WhiteLaser,
+	Trail2,
+	Tentacle,
+	RedLightning,
+	BigLightning,
+	BabeTail,
+	BabeShot,
+	Hornet,
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public enum Fade {
+	In,
+	Out,
+}

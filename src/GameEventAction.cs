@@ -1,0 +1,8 @@
+[System.Serializable]
+public enum GameEventAction {
+    None,
+    OpenPortal,
+    StopSpawner,
+    SpawnerZerg,
+    ParasiteKickback,
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public enum Localization {
+    English,
+    Korean,
+    Japan,
+    Multilanguage,
+}

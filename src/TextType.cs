@@ -1,0 +1,8 @@
+[System.Serializable]
+public enum TextType {
+    Text,
+    Perk,
+    Tutorial,
+    Weapon,
+    Undefined,
+}

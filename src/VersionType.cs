@@ -1,0 +1,9 @@
+[System.Serializable]
+public enum VersionType {
+    Paid,
+    FreeiOS,
+    LiteAndroidGoogleMarket,
+    LiteAndroidAppZil,
+    LiteAndroidTStore,
+    LiteAndroidPopUp,
+}

@@ -1,0 +1,8 @@
+[System.Serializable]
+public enum WeaponType {
+    Magma,
+    Plasma,
+    Beam,
+    Sonic,
+    Cluster,
+}

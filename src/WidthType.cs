@@ -1,0 +1,8 @@
+[System.Serializable]
+public enum WidthType {
+	Constant,
+	Synapse,
+	Muscle,
+	Lance,
+	Beam,
+}
