@@ -114,7 +114,7 @@ public class ParasiteEyes : MonoBehaviour
 	
 	public void Update()
 	{
-		if(Common.input.onTouch != TouchState.Idle)
+		if(Common.input.onTouch != 0)
 		{
 			vGoal = _camera.camera.ScreenToWorldPoint(new Vector3(Common.input.vTouchFirstPos.x, Common.input.vTouchFirstPos.y, eyesSpread));
 		}

@@ -1,6 +1,6 @@
 using System.Collections;
 
-using Common;
+using static Common;
 
 using UnityEngine;
 

@@ -6,7 +6,7 @@ public class WpnDetonator : MonoBehaviour
 	[System.NonSerialized]
 	public Transform myTarget;
 	[System.NonSerialized]
-	public TargetController tcS;
+	public kb tcS;
 	
 	public bool aoe;
 	public float aoeScale = 1;
@@ -26,7 +26,7 @@ public class WpnDetonator : MonoBehaviour
 	{
 		
 		// tcS is set only when there is a target. Every direct-damage path checks myTarget first.
-		if (myTarget) tcS = (TargetController)myTarget.GetComponent(typeof(TargetController));
+		if (myTarget) tcS = (kb)myTarget.GetComponent(typeof(kb));
 		
 		if ((_freezeMod != 0) && (myTarget)) myTarget.SendMessage("OnFreeze", _freezeMod, SendMessageOptions.DontRequireReceiver);
 		
