@@ -99,7 +99,7 @@ public class ButtonInit : MonoBehaviour
 	{
 		// Buttons on the same root receive this broadcast. Every button except the caller goes
 		// through cooldown, so a second press cannot land on a neighbour while options change.
-		if (buttonIndex != _index) StartCoroutine_Auto(ButtonCooldown(_index, fade_time + 0.06f));
+		if (buttonIndex != _index) StartCoroutine_Auto(ButtonCooldown(buttonIndex, fade_time + 0.06f));
 	}
 
 	public virtual void ButtonCooldown(int _index)
@@ -423,7 +423,7 @@ public class ButtonInit : MonoBehaviour
 				Application.Quit();
 			else
 			{
-				root.BroadcastMessage("ResetButtonsExcept", 10);
+				root.BroadcastMessage("ResetButtonsExcept", 11);
 				root.BroadcastMessage("OnShowText", Common.perks.texts[11]);
 				animation.CrossFade("active");
 				buttonOn = true;

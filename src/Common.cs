@@ -470,7 +470,7 @@ public class Common : MonoBehaviour
         {
             t += Time.deltaTime * (1f / _time);
             if (_t)
-                MeshAlpha(_t, Mathf.Lerp(_start, _end, FadeEase(t, EaseType.None)));
+                MeshAlpha(_t, Mathf.Lerp(_start, _end, FadeEase(t, easeType)));
             yield return null;
         }
     }
@@ -496,7 +496,7 @@ public class Common : MonoBehaviour
         {
             t += Time.deltaTime * (1f / _time);
             if (_t)
-                MeshColorForceReplace(mesh, mesh.colors, _c * Mathf.Lerp(_start, _end, FadeEase(t, EaseType.None)));
+                MeshColorForceReplace(mesh, mesh.colors, _c * Mathf.Lerp(_start, _end, FadeEase(t, easeType)));
             yield return null;
         }
     }

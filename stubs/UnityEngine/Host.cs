@@ -134,7 +134,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The method a message reaches: the overload whose one parameter takes the value as it is, else a parameterless one.</summary>
+        /// <summary>The method a message reaches: the overload whose one parameter takes the value as it is, else a parameterless one.
+        /// A message without a value also reaches a one-parameter method, which gets that type's default, as reflection hands it.</summary>
         static MethodInfo Receiver(MonoBehaviour m, string name, object value, bool hasValue)
         {
             var candidates = Methods(m.GetType(), name);
@@ -147,7 +148,7 @@ namespace UnityEngine
                 });
                 if (typed != null) return typed;
             }
-            return candidates.FirstOrDefault(x => x.GetParameters().Length == 0);
+            return candidates.FirstOrDefault(x => x.GetParameters().Length == 0) ?? (hasValue ? null : candidates.FirstOrDefault(x => x.GetParameters().Length == 1));
         }
 
         static bool Deliver(GameObject o, string name, object value, bool hasValue)

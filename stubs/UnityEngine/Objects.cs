@@ -227,12 +227,12 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) => Host.Send(owner, methodName, null, false, true);
         public void SendMessage(string methodName, object value) => Host.Send(owner, methodName, value, true, true);
-        public void SendMessage(string methodName, SendMessageOptions options) => Host.Send(owner, methodName, null, false, false);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => Host.Send(owner, methodName, value, true, false);
+        public void SendMessage(string methodName, SendMessageOptions options) => Host.Send(owner, methodName, null, false, options != SendMessageOptions.DontRequireReceiver);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => Host.Send(owner, methodName, value, true, options != SendMessageOptions.DontRequireReceiver);
         public void BroadcastMessage(string methodName) => Host.Broadcast(owner, methodName, null, false, true);
         public void BroadcastMessage(string methodName, object parameter) => Host.Broadcast(owner, methodName, parameter, true, true);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => Host.Broadcast(owner, methodName, null, false, false);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => Host.Broadcast(owner, methodName, parameter, true, false);
+        public void BroadcastMessage(string methodName, SendMessageOptions options) => Host.Broadcast(owner, methodName, null, false, options != SendMessageOptions.DontRequireReceiver);
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => Host.Broadcast(owner, methodName, parameter, true, options != SendMessageOptions.DontRequireReceiver);
 
         /// <summary>Called on a fresh copy made by Instantiate: the engine's own state is fixed up here.</summary>
         internal virtual void OnCopied(Dictionary<Object, Object> map) { }
