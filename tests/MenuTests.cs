@@ -14,30 +14,18 @@ public class Probe : MonoBehaviour
 
 public class MenuTests
 {
-    static readonly GameObject immortal = Scenes.Immortal();
-    readonly List<string> asked = new List<string>();
+    static List<string> asked => Stages.Asked;
+    static string Title => Stages.Title;
+    static string Description => Stages.Description;
+    static void Tap(int button) => Stages.Tap(button);
 
-    /// <summary>The menu; any other scene is noted as asked for and left empty, unless a builder is given for it.</summary>
-    void Boot(System.Action<string> other = null, System.Action<Common> setup = null)
+    /// <summary>The menu; any other scene is noted as asked for and left empty.</summary>
+    static void Boot(System.Action<Common> setup = null)
     {
-        Scenes.Fresh(name =>
-        {
-            asked.Add(name);
-            if (name == "menu") Scenes.Menu(immortal);
-            else other?.Invoke(name);
-        });
+        Stages.Fresh(new Dictionary<string, System.Action> { ["menu"] = () => Scenes.Menu(Stages.Immortal) });
         Host.LoadScene("menu");
         setup?.Invoke(Common.tool);
         Host.Run(2.5f);
-    }
-
-    static string Title => GameObject.Find("text_title").GetComponent<TextMesh>().text;
-    static string Description => GameObject.Find("text_description").GetComponent<TextMesh>().text;
-
-    static void Tap(int button)
-    {
-        Scenes.Tap(Scenes.ScreenPoint(button));
-        Host.Run(0.5f);
     }
 
     static float SplashAlpha => GameObject.Find("splash").GetComponent<MeshFilter>().mesh.colors[0].a;
@@ -204,7 +192,7 @@ public class MenuTests
     [Fact]
     public void QuitDisarmsReturnSoReturnAsksAgain()
     {
-        Boot(other: null);
+        Boot();
         var hud = GameObject.Find("_camera_hud").transform;
         Scenes.Button(hud, 10, new Vector3(0.3f, 0.3f, 1));
         Host.Run(1f);

@@ -371,8 +371,8 @@ namespace UnityEngine
             if (!playing) return;
             time += deltaTime * System.Math.Abs(pitch);
             if (time < clip.length) return;
-            if (loop && clip.length > 0) time %= clip.length;
-            else Stop();
+            if (!loop) Stop();
+            else time = clip.length > 0 ? time % clip.length : 0;
         }
     }
 }
