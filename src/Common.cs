@@ -141,6 +141,7 @@ public class Common : MonoBehaviour
         portals[50] = new cPortal(50, 25, 51, 26);
         portals[51] = new cPortal(51, 26, 51, 26);
         portals[52] = new cPortal(52, 26, 53, 27);
+        portals[53] = new cPortal(53, 27, 53, 27);
     }
     /// <summary>
     /// With no saved key this returns 0, so a fresh install starts at portal 0.

@@ -127,7 +127,7 @@ public class Map : MonoBehaviour
         {
             if (levels[i] == _t)
             {
-                if(i <= Common.@object.levelProgress)
+                if(i >= 1 && i <= Common.@object.levelProgress)
                 {
                     Common.@object.levelSelected = i;
                     // Buttons are reset only when the selection moves to a level other than the
@@ -138,7 +138,8 @@ public class Map : MonoBehaviour
                         Common.@object._hud.BroadcastMessage("ResetButton", 10);
                         Common.@object._hud.BroadcastMessage("PressAction", 18);
                     }
-                    // For example, level 3 gives portal index 5 and level 0 gives -1.
+                    // For example, level 3 gives portal index 5. Node 0 is no level, so it is
+                    // never selected.
                     Common.@object.portalIndex = Common.@object.levelSelected * 2 - 1;
                     Common.@object._camera.SendMessage("SetGoal", levels[Common.@object.levelSelected].position);
                 }

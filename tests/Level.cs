@@ -153,7 +153,7 @@ static class Level
         init.myCapacityBarPrefab = init.myPortalBarPrefab = Bar;
     }
 
-    /// <summary>The level's HUD: Messager with its message panel, the text panel, the hint, the bounty counter and the pause and perk buttons.</summary>
+    /// <summary>The level's HUD: Messager with its message panel, the texts, the bounty counter and the pause and perk buttons.</summary>
     static void Hud()
     {
         var hud = GameObject.Find("_camera_hud");
@@ -162,8 +162,6 @@ static class Level
         foreach (var name in new[] { "name", "description" }) Scenes.Visual(Scenes.Make(name, message.transform)).AddComponent(typeof(TextMesh));
         hud.AddComponent(typeof(Messager));
         Scenes.TextPanel(hud.transform);
-        Scenes.Visual(Scenes.Make("hint", hud.transform)).AddComponent(typeof(TextMesh));
-        GameObject.Find("hint").AddComponent(typeof(HintHUD));
         var bounty = Scenes.Make("bounty", hud.transform);
         bounty.transform.localPosition = new Vector3(0.5f, 0.4f, 1);
         Scenes.Visual(bounty).AddComponent(typeof(TextMesh));

@@ -115,6 +115,35 @@ static class Stages
         return score;
     }
 
+    /// <summary>The star map: Finish, "map" with its 27 marker nodes (layer 8) in rows before the camera, the path renderers,
+    /// the beacon, and the HUD's hyperjump (18) and return (10) buttons with the text panel.</summary>
+    public static Map Map()
+    {
+        Scenes.Ground<Finish>(Immortal);
+        var hud = GameObject.Find("_camera_hud").transform;
+        var jump = Scenes.Button(hud, 18, new Vector3(0, 0, 1));
+        jump.name = "btn_hyperjump";
+        Scenes.Button(hud, 10, new Vector3(0.7f, -0.4f, 1));
+        Scenes.TextPanel(hud);
+        Scenes.Visual(Scenes.Make("beaconFX"));
+        var map = Scenes.Make("map");
+        map.AddComponent(typeof(LineRenderer));
+        map.AddComponent(typeof(AudioSource));
+        for (var i = 0; i < 27; i++)
+        {
+            var node = Scenes.Visual(Scenes.Make("node_" + i, map.transform, 8));
+            node.tag = "Marker";
+            node.transform.position = new Vector3(-12 + 3 * (i % 9), 5 - 5 * (i / 9), 0);
+            node.AddComponent(typeof(SphereCollider));
+        }
+        var path = Scenes.Make("path", map.transform);
+        var script = (Map)map.AddComponent(typeof(Map));
+        script.path = (LineRenderer)path.AddComponent(typeof(LineRenderer));
+        script.markerPrefab = Level.RadarPing;
+        script.fxPrefab = Level.ExplosionFx;
+        return script;
+    }
+
     /// <summary>A story scene: StoryFrames with two frames, a rating notice, and the text panel.</summary>
     public static StoryFrames Story()
     {

@@ -66,7 +66,8 @@ public static class Scenes
         }
     }
 
-    /// <summary>The common ground of every scene, with the controller on "_camera" and the HUD camera at (0, 0, -100) looking along +z.</summary>
+    /// <summary>The common ground of every scene, with the controller on "_camera"; the HUD camera sits at the origin looking along +z,
+    /// so that a HUD object's local position is also its place in the world, as the scripts take it to be.</summary>
     public static T Ground<T>(GameObject immortal) where T : MonoBehaviour
     {
         var camera = Make("_camera");
@@ -76,7 +77,6 @@ public static class Scenes
         typeof(T).GetField("immortal").SetValue(controller, immortal);
         Visual(Make("_skybox"));
         var hud = Make("_camera_hud");
-        hud.transform.position = new Vector3(0, 0, -100);
         hud.AddComponent(typeof(Camera));
         Make("_world");
         var splash = Visual(Make("splash", hud.transform, 12));
@@ -87,7 +87,7 @@ public static class Scenes
         return controller;
     }
 
-    /// <summary>The HUD's text panel: "text_dynamic" with its title and "text_description" TextHUD objects.</summary>
+    /// <summary>The HUD's texts: "text_dynamic" with its title and "text_description" TextHUD objects, and the "hint" HintHUD.</summary>
     public static void TextPanel(Transform parent)
     {
         var panel = Make("text_dynamic", parent);
@@ -100,6 +100,9 @@ public static class Scenes
             text.AddComponent(typeof(TextMesh));
             text.AddComponent(typeof(TextHUD));
         }
+        var hint = Visual(Make("hint", parent));
+        hint.AddComponent(typeof(TextMesh));
+        hint.AddComponent(typeof(HintHUD));
     }
 
     /// <summary>A ButtonInit button on layer 12 under the HUD: a box collider, idle/active/shake clips and its "root" icon.</summary>
@@ -124,16 +127,13 @@ public static class Scenes
             Button(hud, indices[i], new Vector3(-0.6f + 1.2f * i / Math.Max(1, indices.Length - 1), -0.2f, 1));
     }
 
-    /// <summary>The menu: the common ground, its buttons, the text panel, the hint and the help overlay.</summary>
+    /// <summary>The menu: the common ground, its buttons, the texts and the help overlay.</summary>
     public static Startup Menu(GameObject immortal)
     {
         var startup = Ground<Startup>(immortal);
         var hud = GameObject.Find("_camera_hud").transform;
         Buttons(hud, 1, 2, 5, 6, 7, 9, 11, 12);
         TextPanel(hud);
-        var hint = Visual(Make("hint", hud));
-        hint.AddComponent(typeof(TextMesh));
-        hint.AddComponent(typeof(HintHUD));
         Visual(Make("help_screen", hud)).transform.localPosition = new Vector3(0, 0, 0.6f);
         return startup;
     }
