@@ -91,7 +91,6 @@ static class Level
         Colour(visor);
         visor.AddComponent(typeof(DamageVisor));
         Scenes.Visual(Scenes.Make("_glow"));
-        Scenes.Visual(Scenes.Make("path_arrow")).AddComponent(typeof(PathArrow));
 
         Stages.World(Radius, true);
         BuildPlayer();
@@ -127,6 +126,7 @@ static class Level
         magnet.tag = "Magnet";
         magnet.AddComponent(typeof(MagnetInit));
         Scenes.Make("sensor", player.transform).AddComponent(typeof(PlayerSensor));
+        Scenes.Visual(Scenes.Make("path_arrow", player.transform)).AddComponent(typeof(PathArrow));
         var cs = (kb)player.AddComponent(typeof(kb));
         cs.AnimationNode = tank.transform;
         cs.locatorTurret = tank.transform.Find("jRoot/jBase/jTurretAnim/jTurret");

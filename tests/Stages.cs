@@ -77,6 +77,8 @@ static class Stages
         init.hipolyMesh = Sphere(12);
         init.lopolyMesh = Sphere(6);
         init.displaceFactor = 0.1f;
+        init.cFoot = Color.black;
+        init.cPeak = Color.white;
         init.playable = playable;
         return init;
     }

@@ -135,7 +135,7 @@ namespace UnityEngine
             set { shared = value; owned = false; }
         }
 
-        /// <summary>This object's own copy of the shared mesh, made on first use, so edits stay on this object.</summary>
+        /// <summary>This object's own copy of its mesh, made on first use after the mesh is set, so edits stay on this object.</summary>
         public Mesh mesh
         {
             get
@@ -144,7 +144,7 @@ namespace UnityEngine
                 owned = true;
                 return shared;
             }
-            set { shared = value; owned = true; }
+            set => sharedMesh = value;
         }
 
         internal override void OnCopied(Dictionary<Object, Object> map) => owned = false;
