@@ -335,7 +335,6 @@ public class BrainPlayer : MonoBehaviour {
 	public virtual IEnumerator WeaponInit(bool _onTheFly)
 	{
 		int  dataID;
-		WpnTransport  trs_wS;
 		// Attacks stay off across the 0.4 s change animation and the 0.4 s after loading.
 		if (_onTheFly) {
 			uS.bCanAttack = false;

@@ -61,6 +61,85 @@ static class Level
         Colour(Scenes.Visual(Scenes.Make("d_pad_marker", go.transform)));
     });
 
+    /// <summary>The weapon prefabs that PerkSystem names, registered where Resources.Load looks: a launcher, a
+    /// transport (an instant beam for the freeze ray, a flying charge for the others) and a detonator for each tier.</summary>
+    public static void Weapons()
+    {
+        var table = Prefab("weapon_table", go => go.AddComponent(typeof(PerkSystem))).GetComponent<PerkSystem>();
+        table.CallWeapons();
+        foreach (var w in table.weapons)
+        {
+            Host.resources["weapons/launcher/" + w.launcher] = Prefab(w.launcher, go =>
+            {
+                Scenes.Visual(go);
+                ((WpnLauncher)go.AddComponent(typeof(WpnLauncher))).launcherMesh = Scenes.Quad();
+            });
+            Host.resources["weapons/transport/" + w.transport] = Prefab(w.transport, go =>
+            {
+                Scenes.Visual(go);
+                if (w.transport.Contains("beam")) ((WpnProjectile)go.AddComponent(typeof(WpnProjectile))).freezeMod = 1;
+                else
+                {
+                    go.tag = "Charge";
+                    go.layer = 2;
+                    var charge = (SphereCollider)go.AddComponent(typeof(SphereCollider));
+                    charge.isTrigger = true;
+                    charge.radius = 0.1f;
+                    go.AddComponent(typeof(WpnTransport));
+                }
+            });
+            Host.resources["weapons/detonator/" + w.detonator] = Prefab(w.detonator, go => go.AddComponent(typeof(WpnDetonator)));
+        }
+    }
+
+    /// <summary>The bonus prefabs: a solid ball that blinks out unless the magnet pulls it in, with its "fx" and "icon".</summary>
+    public static void Bonuses()
+    {
+        foreach (var (name, type, value) in new[] { ("XP", 1, 10), ("Bounty", 2, 10), ("Health", 3, 50), ("Crystal", 4, 1), ("Rank", 5, 1) })
+            Host.resources["bonuses/bonus_" + name] = Prefab("bonus_" + name, go =>
+            {
+                go.AddComponent(typeof(SphereCollider));
+                go.AddComponent(typeof(Rigidbody));
+                Scenes.Visual(Scenes.Make("fx", go.transform));
+                Scenes.Visual(Scenes.Make("icon", go.transform));
+                var bonus = (BonusInit)go.AddComponent(typeof(BonusInit));
+                bonus.bonusType = type;
+                bonus.bonusValue = value;
+            });
+    }
+
+    /// <summary>Gives the object what an enemy unit holds: tag "Enemy" on layer 9, a body collider, kb, UnitInit,
+    /// BrainEnemy and its animated "anim_node" with a turret, a gun locator and a body.</summary>
+    public static BrainEnemy Enemy(GameObject go)
+    {
+        go.tag = "Enemy";
+        go.layer = 9;
+        var body = (SphereCollider)go.AddComponent(typeof(SphereCollider));
+        body.center = new Vector3(0, 0.3f, 0);
+        body.radius = 0.4f;
+        var node = Scenes.Make("anim_node", go.transform);
+        Scenes.Clips(node, "idle", "walk", "shot", "up", "down");
+        node.AddComponent(typeof(Animator));
+        var turret = Scenes.Make("jTurret", Scenes.Make("jRoot", node.transform).transform);
+        Scenes.Visual(Scenes.Make("jBody", node.transform.Find("jRoot")));
+        var cs = (kb)go.AddComponent(typeof(kb));
+        cs.AnimationNode = node.transform;
+        cs.locatorTurret = turret.transform;
+        cs.locatorGun = Scenes.Make("jGun", turret.transform).transform;
+        cs.health_start = 20;
+        go.AddComponent(typeof(UnitInit));
+        return (BrainEnemy)go.AddComponent(typeof(BrainEnemy));
+    }
+
+    /// <summary>An enemy standing on the planet in the given direction, facing along the surface.</summary>
+    public static BrainEnemy Enemy(Vector3 direction)
+    {
+        var go = Scenes.Make("enemy");
+        go.transform.position = Surface(direction);
+        go.transform.rotation = Quaternion.FromToRotation(Vector3.up, direction);
+        return Enemy(go);
+    }
+
     /// <summary>A point on the planet's surface in the given direction, lifted by the height.</summary>
     public static Vector3 Surface(Vector3 direction, float height = 0) => direction.normalized * (Radius + height);
 
@@ -110,7 +189,7 @@ static class Level
 
     static void BuildPlayer()
     {
-        var player = Scenes.Make("unit_player", null, 10);
+        var player = Scenes.Make("unit_player", null, 13);
         player.tag = "Player";
         player.transform.position = Surface(Vector3.up, 0.2f);
         var body = (SphereCollider)player.AddComponent(typeof(SphereCollider));
@@ -121,6 +200,7 @@ static class Level
         tank.AddComponent(typeof(Animator));
         var joint = tank.transform;
         foreach (var name in new[] { "jRoot", "jBase", "jTurretAnim", "jTurret", "jGun", "jGunAnim" }) joint = Scenes.Make(name, joint).transform;
+        joint.localPosition = new Vector3(0, 0.5f, 0);
         Scenes.Visual(joint.gameObject);
         var magnet = Scenes.Make("magnet", player.transform);
         magnet.tag = "Magnet";
@@ -182,6 +262,8 @@ static class Level
         PlayerPrefs.SetInt("weapon_0", 1);
         PlayerPrefs.SetInt("pl_clones", 3);
         PlayerPrefs.SetInt("portalIndex", 5);
+        Weapons();
+        Bonuses();
         prefs?.Invoke();
         Host.LoadScene(scene);
         Host.Run(settle);

@@ -18,10 +18,14 @@ public static class Scenes
         Host.sceneBuilder = builder;
     }
 
+    /// <summary>An object made as a scene holds it: a child sits at its parent's origin until it is placed.</summary>
     public static GameObject Make(string name, Transform parent = null, int layer = 0)
     {
         var go = new GameObject(name) { layer = layer };
-        if (parent) go.transform.parent = parent;
+        if (!parent) return go;
+        go.transform.parent = parent;
+        go.transform.localPosition = Vector3.zero;
+        go.transform.localRotation = Quaternion.identity;
         return go;
     }
 
