@@ -227,13 +227,17 @@ static class Level
         trigger.isTrigger = true;
         trigger.radius = 2;
         Scenes.Visual(Scenes.Make("portal_panel", portal.transform));
+        var fx = Scenes.Visual(Scenes.Make("portal_fx", portal.transform));
+        fx.AddComponent(typeof(Teleporter));
         var init = (PortalInit)portal.AddComponent(typeof(PortalInit));
+        init.portalFx = fx;
         init.indexTo = 4;
         init.capacity_max = 3;
         init.myCapacityBarPrefab = init.myPortalBarPrefab = Bar;
     }
 
-    /// <summary>The level's HUD: Messager with its message panel, the texts, the bounty counter and the pause and perk buttons.</summary>
+    /// <summary>The level's HUD: Messager with its message panel, the texts, the bounty counter, the pause button and the perk buttons
+    /// (hidden until there are points to spend), and the splash's curtain and death textures.</summary>
     static void Hud()
     {
         var hud = GameObject.Find("_camera_hud");
@@ -248,16 +252,21 @@ static class Level
         Scenes.Visual(Scenes.Make("icon", bounty.transform));
         bounty.AddComponent(typeof(BountyHUD));
         Scenes.Button(hud.transform, 0, new Vector3(-0.6f, 0.4f, 1));
-        Scenes.Button(hud.transform, 3, new Vector3(-0.4f, 0.4f, 1));
-        Scenes.Button(hud.transform, 4, new Vector3(-0.2f, 0.4f, 1));
+        Scenes.Button(hud.transform, 3, new Vector3(-0.4f, 0.4f, 1)).isDisabled = true;
+        Scenes.Button(hud.transform, 4, new Vector3(-0.2f, 0.4f, 1)).isDisabled = true;
+        var splash = GameObject.Find("splash").GetComponent<Splash>();
+        splash.texDefault = new Texture2D(1, 1, new[] { Color.black });
+        splash.texDeath = new Texture2D(1, 1, new[] { Color.red });
     }
 
-    /// <summary>A fresh engine with a player's saved status (level 1, weapon 0, three clones, arrived through portal 5),
-    /// changed by the test's prefs, that loads the level under the scene name given and lets it settle.</summary>
+    /// <summary>A fresh engine with the keys the menu's Startup leaves (megaXP 1) and a player's saved status (level 1,
+    /// weapon 0, three clones, arrived through portal 5), changed by the test's prefs, that loads the level under the scene
+    /// name given and lets it settle.</summary>
     public static Global Load(string scene = "sector3", Action prefs = null, Action extras = null, float settle = 1.5f)
     {
         Global global = null;
         Stages.Fresh(new Dictionary<string, Action> { [scene] = () => global = Build(extras) });
+        PlayerPrefs.SetInt("megaXP", 1);
         PlayerPrefs.SetInt("pl_level", 1);
         PlayerPrefs.SetInt("weapon_0", 1);
         PlayerPrefs.SetInt("pl_clones", 3);

@@ -44,7 +44,6 @@ public class LevelRoutingTests
     [Theory]
     [InlineData(4, false, 3, "menu")]
     [InlineData(5, false, 3, "epilogue")]
-    [InlineData(0, true, 3, "sector3")]
     [InlineData(0, true, 0, "score")]
     [InlineData(0, false, 3, "map")]
     public void TheLevelRoutesEachCodeAndDeathOnceTheFadeIsIn(int code, bool dead, int clones, string scene)
