@@ -8,10 +8,13 @@ namespace UnityEngine
 {
     public class Font : Object
     {
+        internal Font() { }
     }
 
     public class Texture : Object
     {
+        internal Texture() { }
+
         public int width { get; internal set; }
         public int height { get; internal set; }
     }
@@ -253,16 +256,22 @@ namespace UnityEngine
 
     public class TrackedReference
     {
+        internal TrackedReference() { }
+
         public static implicit operator bool(TrackedReference r) => !ReferenceEquals(r, null);
     }
 
     public class AnimationClip : Object
     {
+        internal AnimationClip() { }
+
         public float length { get; internal set; }
     }
 
     public class AnimationState : TrackedReference
     {
+        internal AnimationState() { }
+
         internal string stateName;
         internal bool playing;
 

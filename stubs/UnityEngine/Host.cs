@@ -55,8 +55,6 @@ namespace UnityEngine
             Debug.errors.Clear();
         }
 
-        internal static void Seed(int seed) => Random.generator = new System.Random(seed);
-
         /// <summary>Objects made inside this scope are prefabs: never awake, never found, only copied.</summary>
         internal static IDisposable Prefab() => new Scope(() => buildingPrefab++, () => buildingPrefab--);
 

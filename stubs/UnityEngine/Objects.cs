@@ -243,6 +243,8 @@ namespace UnityEngine
 
     public sealed class Coroutine
     {
+        internal Coroutine() { }
+
         internal IEnumerator routine;
         internal MonoBehaviour owner;
         internal bool done;
