@@ -189,7 +189,7 @@ static class Level
 
     static void BuildPlayer()
     {
-        var player = Scenes.Make("unit_player", null, 13);
+        var player = Scenes.Make("unit_player", null, 9);
         player.tag = "Player";
         player.transform.position = Surface(Vector3.up, 0.2f);
         var body = (SphereCollider)player.AddComponent(typeof(SphereCollider));
