@@ -430,9 +430,9 @@ public void InitNodes(cBolt _bolt) {
 
 public IEnumerator RebuildNode(cBolt _bolt) {
     _bolt.selfRebuildTime = GetRandomTime();
-    // Count is kept as a float here, so the centre is a true half and the node array is sized by
-    // truncating it.
-    float count = Mathf.Clamp(1 + Vector3.Distance(_bolt.from, _bolt.to)/_bolt.step, 2, count_max);
+    // Count is whole, as GetBoltsPositions counts it, so there is one goal for each of the bolt's
+    // nodes and the last goal lands on to.
+    int count = (int)Mathf.Clamp(1 + Vector3.Distance(_bolt.from, _bolt.to)/_bolt.step, 2, count_max);
     if(count<2) yield break;
     Vector3[] vGoalNodesPos = new Vector3[(int)count];
     float segment_center = count/2;
