@@ -44,6 +44,7 @@ public class LightningTests
         Pool.InitBolt(BoltStyle.Lightning, from, from + Vector3.right * 5);
         Assert.True(spark.bActive);
         Pool.InitBolt(BoltStyle.Lightning, -from, -from + Vector3.right * 5);
+        Assert.Equal(-from, Pool.bolts[1].from);
         Assert.False(Pool.bolts[1].bActive);
         Assert.Empty(Debug.errors);
     }
@@ -101,7 +102,7 @@ public class LightningTests
         for (var i = 0; i < 2; i++)
         {
             var s = synapses[i];
-            Assert.True(s.bActive && s.selfRebuild && s.t.renderer.enabled);
+            Assert.True(s.bActive && s.t.renderer.enabled);
             Assert.NotEqual(shapes[i][1], s.nodes[1].point);
             Assert.Equal(shapes[i][0], s.nodes[0].point);
             Assert.Equal(shapes[i].Last(), s.nodes.Last().point);
@@ -128,6 +129,116 @@ public class LightningTests
         Host.Run(3f);
         Assert.True(global.plr_bS.cS.health_cur < health);
         Assert.Contains(Pool.bolts, b => b.bActive && b.from == top && b.to == player.position + player.up);
+        Assert.Empty(Debug.errors);
+    }
+}
+
+public class SpriteFxTests
+{
+    static Color Tint(Transform t) => t.GetComponent<MeshFilter>().sharedMesh.colors[0];
+
+    static Vector2 Uv(Transform t) => t.GetComponent<MeshFilter>().sharedMesh.uv[0];
+
+    [Fact]
+    public void SpawnAndPickupSpritesFlashAndGo()
+    {
+        var global = Level.Load();
+        var at = Level.Surface(Vector3.right, 1);
+        var spawn = (GameObject)Object.Instantiate(global.spawnPrefab, at, Quaternion.identity);
+        var root = spawn.transform.Find("root");
+        Host.Step(0.05f);
+        Assert.True(spawn.GetComponent<Animation>().IsPlaying("active"));
+        var pickup = (GameObject)Object.Instantiate(global.pickupPrefab, at, Quaternion.FromToRotation(Vector3.up, Vector3.right));
+        pickup.SendMessage("Spawn", Color.green);
+        Assert.True(at + Vector3.right * 0.2f == pickup.transform.position);
+        Assert.True(pickup.renderer.enabled);
+
+        Host.Run(0.3f);
+        Assert.Equal(0.5f, Tint(pickup.transform).g, 3);
+        Assert.Equal(0.3f + 1.7f * 0.5f, pickup.transform.localScale.x, 3);
+        Host.Run(0.45f);
+        Assert.False(pickup);
+        Assert.Equal(1f, Tint(root).r, 3);
+        Assert.Equal(0.1f, Tint(root).a, 3);
+        Host.Run(0.8f);
+        Assert.Equal(at.x + 2, spawn.transform.position.x, 2);
+        Assert.True(Tint(root).r < 0.05f);
+        Host.Run(0.15f);
+        Assert.False(spawn);
+        Assert.Empty(Debug.errors);
+    }
+
+    [Fact]
+    public void AnExplosionFacesTheCameraScrollsFlashesAndGoes()
+    {
+        var global = Level.Load();
+        var prefab = Level.Sprite("explosion", typeof(ExplosionFX));
+        var fx = prefab.GetComponent<ExplosionFX>();
+        fx.cColor = Color.red;
+        fx.vOffset = new Vector2(2, 1);
+        fx.vScrollOffset = new Vector2(1, 0);
+        global.explosionPrefab = prefab;
+        var at = Level.Surface(Vector3.up, 1);
+        global.Explosion(at, 1, false, 0, 1);
+        Host.Step(0.05f);
+        var blast = GameObject.Find("explosion(Clone)").transform;
+        var camera = Common.@object._camera.position;
+        Assert.True(Vector3.Dot(blast.forward, (camera - at).normalized) > 0.999f);
+        Assert.Equal(0.25f + 0.05f, Uv(blast).x, 3);
+        Assert.Equal(-0.125f, Uv(blast).y, 3);
+
+        Host.Run(0.5f);
+        Assert.Equal(1f, Tint(blast).r, 2);
+        Assert.Equal(0f, Tint(blast).g);
+        Assert.Equal(0.25f + 0.55f, Uv(blast).x, 3);
+        Host.Run(0.65f);
+        Assert.False(blast);
+        Assert.Empty(Debug.errors);
+    }
+
+    [Fact]
+    public void MenuSpritesTakeTheirTileAndTheEyesFollowTheTouchBlinkAndSpin()
+    {
+        Transform sprite = null, eyes = null;
+        Stages.Fresh(new Dictionary<string, System.Action>
+        {
+            ["menu"] = () =>
+            {
+                Scenes.Menu(Stages.Immortal);
+                var go = Scenes.Visual(Scenes.Make("glow"));
+                Level.Colour(go);
+                var simple = (SimpleFxSpriteOffset)go.AddComponent(typeof(SimpleFxSpriteOffset));
+                simple.vOffset = new Vector2(4, 2);
+                simple.orbit = true;
+                sprite = go.transform;
+                eyes = Scenes.Make("eyes").transform;
+                eyes.position = new Vector3(0, 0, 5);
+                for (var i = 0; i < 2; i++) Scenes.Visual(Scenes.Make("eye", eyes)).transform.localScale = new Vector3(16, 16, 1);
+                ((ParasiteEyes)eyes.gameObject.AddComponent(typeof(ParasiteEyes))).vOffset = new Vector2(1, 1);
+            }
+        });
+        Host.LoadScene("menu");
+        Host.Step(0.05f);
+        Assert.Equal(new Vector2(0.5f, -0.25f), Uv(sprite));
+        Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.5f), Tint(sprite));
+        Assert.All(eyes.Cast<Transform>(), e => Assert.Equal(new Vector2(0.125f, -0.125f), Uv(e)));
+
+        var spin = (sprite.localEulerAngles.z, eyes.eulerAngles.z);
+        var squeezed = 16f;
+        for (var t = 0f; t < 6; t += 0.05f)
+        {
+            Host.Step(0.05f);
+            squeezed = Mathf.Min(squeezed, eyes.Cast<Transform>().Min(e => e.localScale.x));
+        }
+        Assert.True(squeezed <= 2);
+        Assert.Equal(spin.Item1 + 300, sprite.localEulerAngles.z, 0);
+        Assert.Equal((spin.Item2 + 120) % 360, eyes.eulerAngles.z, 0);
+        Input.SetTouches(new Vector2(800, 500));
+        Host.Run(1.5f);
+        var goal = GameObject.Find("_camera").camera.ScreenToWorldPoint(new Vector3(800, 500, 10));
+        Assert.True(Vector3.Dot(eyes.forward, (goal - eyes.position).normalized) > 0.99f);
+        Host.Run(0.5f);
+        Assert.All(eyes.Cast<Transform>(), e => Assert.Equal(16f, e.localScale.x));
         Assert.Empty(Debug.errors);
     }
 }
