@@ -242,3 +242,72 @@ public class SpriteFxTests
         Assert.Empty(Debug.errors);
     }
 }
+
+public class SoundTests
+{
+    static SoundManager Sound => Common.sound;
+
+    [Theory]
+    [InlineData(1)]
+    [InlineData(0)]
+    public void TheMusicPlaysFromTheStartWhenOnAndTheVolumeFadesInAndOut(int musicOn)
+    {
+        var music = new AudioClip(100);
+        Stages.Fresh(new Dictionary<string, System.Action> { ["menu"] = () => Scenes.Menu(Stages.Immortal) });
+        PlayerPrefs.SetInt("g_detailOn", 1);
+        PlayerPrefs.SetInt("g_musicOn", musicOn);
+        Host.resources["sounds/music/genuine"] = music;
+        Host.LoadScene("menu");
+        Host.Run(1f);
+        var source = Sound.sources[0];
+        Assert.Equal(musicOn == 1, source.isPlaying);
+        Assert.Same(musicOn == 1 ? music : null, source.clip);
+        Assert.Equal(0.5f, AudioListener.volume, 1);
+        Host.Run(1.1f);
+        Assert.Equal(1f, AudioListener.volume, 1);
+        GameObject.Find("_camera").SendMessage("Splasher", 4);
+        Host.Run(1f);
+        Assert.Equal(0f, AudioListener.volume, 1);
+        if (musicOn == 0) return;
+        Assert.True(source.loop);
+        Assert.Equal(0.33f, source.volume);
+    }
+
+    [Fact]
+    public void SoundsTakeFreeSourcesOrGoAsOneShotsWhereTheListenerFacesAndNoneWhenSoundIsOff()
+    {
+        var tap = new AudioClip(0.6f);
+        var bang = new AudioClip(1);
+        var global = Level.Load(prefs: () =>
+        {
+            Host.resources["sounds/hud/tapA"] = tap;
+            Host.resources["sounds/weapons/explode"] = bang;
+        });
+        var ambience = Sound.sources[1];
+        Assert.True(ambience.isPlaying && ambience.loop);
+        for (var i = 0; i < 5; i++) Sound.OnSound(20, 2);
+        Assert.All(Sound.sources.Skip(2), s => Assert.True(s.isPlaying && s.clip == tap && s.pitch == 2));
+        Assert.Equal(Sound.sounds[11], ambience.clip);
+        Assert.Equal(Sound.sounds[31], Sound.sources[0].clip);
+
+        var near = global._player.position + global._player.right * 3;
+        Sound.OnSound(5, 2, near);
+        Sound.OnSound(5, 2, -near);
+        var shot = Assert.Single(Host.objects, o => o.name == "One shot audio");
+        Assert.Equal(near, shot.transform.position);
+        var source = shot.GetComponent<AudioSource>();
+        Assert.True(source.isPlaying);
+        Assert.Equal(Vector3.Dot(near.normalized, global._player.position.normalized), source.volume, 4);
+        Host.Run(0.35f);
+        Assert.All(Sound.sources.Skip(2), s => Assert.False(s.isPlaying));
+        Host.Run(0.2f);
+        Assert.False(shot);
+
+        Common.@object.soundOn = false;
+        Sound.OnSound(20, 1);
+        Sound.OnSound(5, 1, near);
+        Assert.DoesNotContain(Sound.sources, s => s.clip == tap && s.isPlaying);
+        Assert.DoesNotContain(Host.objects, o => o.name == "One shot audio");
+        Assert.Empty(Debug.errors);
+    }
+}
