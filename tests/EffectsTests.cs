@@ -116,8 +116,7 @@ public class LightningTests
         var top = Vector3.zero;
         var global = Level.Load(extras: () =>
         {
-            // The stone's ray sees layer 9 only, where units stand; it sits on a ledge above the tank.
-            GameObject.Find("unit_player").layer = 9;
+            // The stone sits on a ledge above the tank, so its ray meets the tank's body.
             var stone = Scenes.Make("tesla_stone").transform;
             stone.position = Level.Surface(new Vector3(0.1f, 1, 0), 3);
             stone.rotation = Quaternion.FromToRotation(Vector3.up, stone.position);
