@@ -1,0 +1,146 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class HudTests
+{
+    static Transform Hud => GameObject.Find("_camera_hud").transform;
+    static ButtonInit Button(int index) => Host.objects.Select(o => o.GetComponent<ButtonInit>()).First(b => b && b.buttonIndex == index);
+    static bool Shown(int index) => !Button(index).isDisabled && Button(index).transform.Find("root").renderer.enabled;
+
+    /// <summary>A pause-menu button, hidden until the pause shows it; the store (8, its weapon in the icon's column) and
+    /// the clones (17) carry their three bars.</summary>
+    internal static ButtonInit Menu(int index, float x, int weapon = 0)
+    {
+        var button = Scenes.Button(Hud, index, new Vector3(x, -0.4f, 1));
+        button.isDisabled = true;
+        button.vOffset = new Vector2(weapon, 0);
+        if (index != 8 && index != -8 && index != 17) return button;
+        for (var i = 0; i < 3; i++) Level.Colour(Scenes.Visual(Scenes.Make("bar" + i, button.transform.Find("root"))));
+        ((ButtonBar)button.gameObject.AddComponent(typeof(ButtonBar))).weaponBar = index != 17;
+        return button;
+    }
+
+    /// <summary>The rest of the level's HUD, hidden at first: the perk buttons, the pause splash and the pause menu (store,
+    /// return, quit, clones and the hotkeys switch).</summary>
+    static void PauseMenu()
+    {
+        Button(3).isDisabled = Button(4).isDisabled = true;
+        Level.Colour(Scenes.Visual(Scenes.Make("pause_splash", Hud)));
+        GameObject.Find("pause_splash").AddComponent(typeof(PauseSplash));
+        Menu(8, -0.6f, 1);
+        Menu(10, -0.3f);
+        Menu(11, 0);
+        Menu(17, 0.3f);
+        Menu(21, 0.6f);
+    }
+
+    [Fact]
+    public void PauseStopsTimeFocusesTheCameraShowsTheMenuAndHidesTheTankUntilResumed()
+    {
+        var global = Level.Load(extras: PauseMenu);
+        var player = global.plr_bS;
+        var gun = player.uS.launcher;
+        Stages.Tap(0);
+        Assert.Equal(0f, Common.tool.gameTimeScale);
+        Assert.True(global.cameraFocus);
+        Assert.Equal(7f, global.cameraHeight_cur);
+        Assert.All(new[] { 8, 10, 11, 17, 21 }, i => Assert.True(Shown(i), "button " + i));
+        Assert.False(global._player.Find("tank_anim/jRoot").gameObject.active);
+        Assert.False(player.myBars.Cast<Transform>().First().renderer.enabled);
+        Assert.False(player.uS.bCanAttack);
+        Assert.True(GameObject.Find("pause_splash").renderer.enabled);
+
+        Stages.Tap(0);
+        Assert.Equal(1f, Common.tool.gameTimeScale);
+        Assert.False(global.cameraFocus);
+        Assert.Equal(8f, global.cameraHeight_cur);
+        Assert.All(new[] { 8, 10, 11, 17, 21 }, i => Assert.False(Shown(i), "button " + i));
+        Assert.True(global._player.Find("tank_anim/jRoot").gameObject.active);
+        Assert.True(player.myBars.Cast<Transform>().First().renderer.enabled);
+        Assert.True(player.uS.bCanAttack);
+        Assert.NotSame(gun, player.uS.launcher);
+        Assert.True(player.uS.launcher);
+        Assert.False(GameObject.Find("pause_splash").renderer.enabled);
+
+        Host.Run(34f);
+        Assert.True(global.cameraFocus);
+        Assert.True(Shown(8));
+        Assert.Empty(Debug.errors);
+    }
+
+    static bool[] Bars(int index) => Enumerable.Range(0, 3).Select(i => Button(index).transform.Find("root/bar" + i).renderer.enabled).ToArray();
+
+    [Fact]
+    public void TheFirstTapOnAWeaponShowsItsTierAndPriceAndTheSecondBuysIt()
+    {
+        var global = Level.Load(prefs: () => PlayerPrefs.SetInt("pl_bounty", 2000), extras: PauseMenu);
+        Stages.Tap(0);
+        Stages.Tap(8);
+        Assert.Equal("Core X100", Stages.Title);
+        Assert.Equal("Not installed.\nGet it NOW for 1299 points only!", Stages.Description);
+        Assert.Equal(new[] { true, false, false }, Bars(8));
+        Assert.Equal(0, global.weaponStatus[1]);
+
+        Stages.Tap(8);
+        Assert.Equal(701, global.bounty);
+        Assert.Equal(1, global.weaponStatus[1]);
+        Assert.Equal(Common.perks.texts[9].description, Stages.Description);
+        Assert.Equal(" 701", GameObject.Find("bounty").GetComponent<TextMesh>().text);
+        Assert.Equal(new[] { true, false, false }, Bars(8));
+        Stages.Tap(0);
+        Assert.Equal(1, global.weaponCurrent);
+        Assert.Equal("w_l_plasma(Clone)", global.plr_bS.uS.launcher.name);
+        Assert.Empty(Debug.errors);
+    }
+
+    [Fact]
+    public void ThePaidVersionBuysClonesUpToThree()
+    {
+        var global = Level.Load(prefs: () =>
+        {
+            PlayerPrefs.SetInt("pl_clones", 1);
+            PlayerPrefs.SetInt("pl_bounty", 120);
+        }, extras: PauseMenu);
+        Stages.Tap(0);
+        Stages.Tap(17);
+        Assert.Equal("YOU HAVE 1 CLONE  LEFT", Stages.Title);
+        Assert.Equal("Charge the cell for 50 points.", Stages.Description);
+        Assert.Equal(new[] { true, true, false }, Bars(17));
+        Stages.Tap(17);
+        Assert.Equal("YOU HAVE 2 CLONES LEFT", Stages.Title);
+        Stages.Tap(17);
+        Stages.Tap(17);
+        Assert.Equal(3, global.clones);
+        Assert.Equal(20, global.bounty);
+        Assert.Equal("CLONE CELLS", Stages.Title);
+        Assert.Equal(new[] { true, true, true }, Bars(17));
+        Assert.Empty(Debug.errors);
+    }
+
+    [Fact]
+    public void OtherVersionsAreToldToGetTheFullVersionAndBuyNoClone()
+    {
+        var common = Stages.Immortal.GetComponent<Common>();
+        common.version = VersionType.FreeiOS;
+        try
+        {
+            var global = Level.Load(prefs: () =>
+            {
+                PlayerPrefs.SetInt("pl_clones", 1);
+                PlayerPrefs.SetInt("pl_bounty", 500);
+            }, extras: PauseMenu);
+            Stages.Tap(0);
+            Stages.Tap(17);
+            Stages.Tap(17);
+            Assert.Equal("Do YOU want to charge a cell?\nBuy the FULL version!", Stages.Description);
+            Assert.Equal(1, global.clones);
+            Assert.Equal(500, global.bounty);
+            Assert.Equal(new[] { true, false, false }, Bars(17));
+        }
+        finally
+        {
+            common.version = VersionType.Paid;
+        }
+    }
+}
