@@ -79,11 +79,9 @@ public class ButtonInit : MonoBehaviour
 	public virtual IEnumerator Reminder(int _index, float _time)
 	{
 		yield return new WaitForSeconds(_time);
-		// canMessage is never set back to true inside the loop. After one blocking message, no
-		// further reminders are added.
-		bool canMessage = true;
 		while (!isDisabled)
 		{
+			bool canMessage = true;
 			for (IEnumerator enumerator = Common.msg.messages.GetEnumerator(); enumerator.MoveNext(); )
 			{
 				object obj = enumerator.Current;

@@ -143,4 +143,58 @@ public class HudTests
             common.version = VersionType.Paid;
         }
     }
+
+    /// <summary>A bonus of the kind named, dropped on the tank for its magnet to pull in.</summary>
+    internal static void Drop(string kind) =>
+        Object.Instantiate(Host.resources["bonuses/bonus_" + kind], Level.Surface(Vector3.up, 0.5f), Quaternion.identity);
+
+    static string Message => GameObject.Find("name").GetComponent<TextMesh>().text;
+
+    [Fact]
+    public void ALevelUpOffersAPerkThatTwoTapsMakeActive()
+    {
+        var global = Level.Load(prefs: () =>
+        {
+            PlayerPrefs.SetInt("megaXP", 1);
+            PlayerPrefs.SetInt("pl_xp", 95);
+            for (var i = 0; i < 52; i++) PlayerPrefs.SetInt("perk_" + i, i == 0 || i > 3 ? 1 : 0);
+        }, extras: PauseMenu);
+        Drop("XP");
+        Host.Run(1.5f);
+        Assert.Equal(2, global.plr_bS.cS.level);
+        Assert.Equal(1, Common.perks.perkPoints);
+        Assert.True(Shown(3));
+        Host.Run(13f);
+        Assert.Equal("PERK AVAILABLE!", Message);
+        Stages.Tap(3);
+        Assert.True(Shown(4));
+        Assert.Equal("UPGRADING", Stages.Title);
+        Assert.Equal(0f, Common.tool.gameTimeScale);
+        Stages.Tap(4);
+        Assert.Equal("DON'T WANNA DIE", Stages.Title);
+        Assert.Equal(0, Common.perks.perks[1].active);
+        Stages.Tap(4);
+        Assert.Equal(1, Common.perks.perks[1].active);
+        Assert.Equal(0, Common.perks.perkPoints);
+        Assert.Equal(0.1f, Common.perks.mod_health, 3);
+        Assert.Equal(110f, global.plr_bS.cS.health_max);
+        Assert.Equal(1f, Common.tool.gameTimeScale);
+        Assert.False(Shown(4));
+        Assert.False(Shown(3));
+        Assert.Empty(Debug.errors);
+    }
+
+    [Fact]
+    public void ThePerkReminderComesBackAfterARoundItSkippedForOneStillQueued()
+    {
+        Level.Load(prefs: () => PlayerPrefs.SetInt("pl_perks", 1), extras: PauseMenu);
+        Host.Run(6.2f);
+        // A level and a rank arrive just before the first reminder, so it waits in the queue through the second round.
+        Common.msg.AddMessage(0, " 2");
+        Common.msg.AddMessage(1, " 1");
+        Host.Run(10f);
+        Assert.Equal(new[] { 16 }, Common.msg.messages.Cast<cMessage>().Select(m => m.index));
+        Host.Run(8.5f);
+        Assert.Equal("PERK AVAILABLE!", Message);
+    }
 }
