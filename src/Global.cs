@@ -735,7 +735,7 @@ public class Global : MonoBehaviour
     {
         if (this.playerIsOn)
         {
-            _value = (int) ((this.megaXP * _value) / (this.plr_bS.cS.level == 0 ? 1f : this.plr_bS.cS.level));
+            _value = (int) ((this.megaXP * (_value + Mathf.Max(this.xpMod, _value * this.xpMod * 0.1f))) / (this.plr_bS.cS.level == 0 ? 1f : this.plr_bS.cS.level));
             this.experience_cur = this.experience_cur + _value;
             if (this.textXpPrefab && _value != 0)
             {

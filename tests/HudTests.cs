@@ -197,4 +197,21 @@ public class HudTests
         Host.Run(8.5f);
         Assert.Equal("PERK AVAILABLE!", Message);
     }
+
+    [Fact]
+    public void TheExperienceBonusPerkRaisesTheXpGainedAsTheBountyBonusPerkRaisesBounty()
+    {
+        var global = Level.Load(prefs: () =>
+        {
+            PlayerPrefs.SetInt("megaXP", 1);
+            PlayerPrefs.SetInt("perk_43", 1);
+            PlayerPrefs.SetInt("perk_49", 1);
+            PlayerPrefs.SetInt("perk_51", 0);
+        });
+        Drop("XP");
+        Drop("Bounty");
+        Host.Run(1.5f);
+        Assert.Equal((int)(1.4f * (10 * 3 + 3)), global.bounty);
+        Assert.Equal(10 + 1, global.experience_cur);
+    }
 }
