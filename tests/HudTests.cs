@@ -214,4 +214,76 @@ public class HudTests
         Assert.Equal((int)(1.4f * (10 * 3 + 3)), global.bounty);
         Assert.Equal(10 + 1, global.experience_cur);
     }
+
+    [Fact]
+    public void MessagesShowOneAtATimeTheCounterAndRankIconFollowAndGainsFloatUp()
+    {
+        Level.Load(prefs: () =>
+        {
+            PlayerPrefs.SetInt("megaXP", 1);
+            PlayerPrefs.SetInt("pl_xp", 95);
+            PlayerPrefs.SetInt("pl_bounty", 500);
+            PlayerPrefs.SetInt("pl_rank", 2);
+        });
+        var counter = GameObject.Find("bounty");
+        var icon = counter.transform.Find("icon").GetComponent<MeshFilter>();
+        Assert.Equal(" 500", counter.GetComponent<TextMesh>().text);
+        Assert.Equal(new Vector2(2, -1), icon.mesh.uv[0] * 8);
+        Drop("XP");
+        Drop("Rank");
+        Drop("Bounty");
+        Host.Run(0.6f);
+        Assert.Equal("LEVEL UP !", Message);
+        Assert.Equal(" 542", counter.GetComponent<TextMesh>().text);
+        var gains = Host.objects.Where(o => o.name == "text_xp(Clone)").ToList();
+        Assert.Equal(new[] { "#10", "^42" }, gains.Select(o => o.transform.Find("root").GetComponent<TextMesh>().text));
+        var height = gains[0].transform.position.magnitude;
+        Host.Run(1f);
+        Assert.True(gains[0].transform.position.magnitude > height + 1);
+        Assert.Equal(new Vector2(3, -1), icon.mesh.uv[0] * 8);
+        Host.Run(1f);
+        Assert.All(gains, o => Assert.False(o));
+        Host.Run(2.5f);
+        Assert.Equal("iDaSergeant Rank", Message);
+        Assert.Empty(Debug.errors);
+    }
+
+    static float Alpha(string name) => GameObject.Find(name).renderer.material.color.a;
+
+    [Fact]
+    public void ANewTextWaitsForTheOldToFadeOutAHiddenPanelStaysHiddenAndTheHintOutlastsTheFade()
+    {
+        var global = Level.Load(extras: PauseMenu);
+        Stages.Tap(0);
+        Stages.Tap(10);
+        Assert.Equal("RETURN", Stages.Title);
+        Scenes.Tap(Scenes.ScreenPoint(11));
+        Assert.Equal("RETURN", Stages.Title);
+        Assert.InRange(Alpha("text_title"), 0.01f, 0.49f);
+        Host.Run(0.6f);
+        Assert.Equal("QUIT", Stages.Title);
+        Assert.Equal("the game", Stages.Description);
+        Assert.Equal(0.5f, Alpha("text_description"));
+        Scenes.Tap(Scenes.ScreenPoint(10));
+        Scenes.Tap(Scenes.ScreenPoint(0));
+        Host.Run(0.6f);
+        Assert.Equal("", Stages.Title);
+        Assert.False(GameObject.Find("text_title").renderer.enabled);
+
+        PlayerPrefs.SetInt("pl_dead", 1);
+        global.Splasher(0);
+        Host.Run(1f);
+        var hint = GameObject.Find("hint");
+        var text = Common.perks.hints[Common.@object.hintIndex - 1].description;
+        Assert.Equal(text, hint.GetComponent<TextMesh>().text);
+        Assert.Equal(0.5f, Alpha("hint"));
+        Host.Run(1.5f);
+        Assert.NotSame(hint, GameObject.Find("hint"));
+        Assert.Equal(text, GameObject.Find("hint").GetComponent<TextMesh>().text);
+        Assert.True(GameObject.Find("hint").renderer.enabled);
+        Host.Run(1.5f);
+        Assert.Equal("", GameObject.Find("hint").GetComponent<TextMesh>().text);
+        Assert.False(GameObject.Find("hint").renderer.enabled);
+        Assert.Empty(Debug.errors);
+    }
 }
