@@ -286,4 +286,52 @@ public class HudTests
         Assert.False(GameObject.Find("hint").renderer.enabled);
         Assert.Empty(Debug.errors);
     }
+
+    static float Offset(UiBar bar) => bar.GetComponent<MeshFilter>().mesh.uv[0].x;
+    static float Shade(Component c) => c.GetComponent<MeshFilter>().mesh.colors[0].a;
+
+    [Fact]
+    public void TheBarsFollowTheTankAndItsTargetBlinkAndHideTheVisorFlashesAndTheStatusReadsOut()
+    {
+        kb enemy = null;
+        var global = Level.Load(prefs: () =>
+        {
+            PlayerPrefs.SetInt("megaXP", 1);
+            PlayerPrefs.SetInt("pl_xp", 50);
+        }, extras: () =>
+        {
+            enemy = Level.Enemy(new Vector3(0, 1, 0.3f)).GetComponent<kb>();
+            enemy.health_start = 1000;
+            Scenes.Visual(Scenes.Make("status", Hud)).AddComponent(typeof(TextMesh));
+            GameObject.Find("status").AddComponent(typeof(TankStatus));
+        });
+        var player = global._player;
+        var bars = player.GetComponent<BrainPlayer>().myBars.Cast<Transform>().Select(b => b.GetComponent<UiBar>()).ToArray();
+        var target = GameObject.Find("ui_healthbar_enemy").GetComponent<UiBar>();
+        var status = GameObject.Find("status").GetComponent<TextMesh>();
+        Assert.Equal(player.position + player.up * 0.4f, bars[0].transform.position);
+        // Health full, XP half, cargo and rage empty: each bar's uvs slide by five widths from full to empty.
+        Assert.Equal(new[] { 0, 2.5f, 5, 5 }, bars.Select(b => Mathf.Round(Offset(b) * 10) / 10));
+        Assert.True(target.renderer.enabled);
+        Assert.Equal(0.4f, Vector3.Distance(enemy.transform.position, target.transform.position), 1);
+
+        player.GetComponent<kb>().OnDamage(30);
+        Host.Run(0.25f);
+        Assert.Equal(1f, Shade(global._damageVisor));
+        Assert.StartsWith("Health   70/100\nRegen    1\nSpd MAX  1.5", status.text);
+        Host.Run(0.6f);
+        Assert.Equal(1.5f, Offset(bars[0]), 1);
+        Assert.Equal(0f, Shade(global._damageVisor));
+
+        enemy.OnPlayerDamage(enemy.health_cur);
+        Host.Run(0.4f);
+        // The kill blinks the XP and rage bars and hides the target's.
+        Assert.False(target.renderer.enabled);
+        Assert.True(Shade(bars[1]) > 0.9f);
+        Assert.True(Shade(bars[3]) > 0.9f);
+        Assert.Contains("\nKills    1\n", status.text);
+        Host.Run(1f);
+        Assert.Equal(0.2f, Shade(bars[1]), 2);
+        Assert.Empty(Debug.errors);
+    }
 }
