@@ -334,4 +334,43 @@ public class HudTests
         Assert.Equal(0.2f, Shade(bars[1]), 2);
         Assert.Empty(Debug.errors);
     }
+
+    /// <summary>A radar light with RadarFX and a particle emitter under the parent.</summary>
+    static RadarFX Radar(Transform parent, bool transmitter)
+    {
+        var light = Scenes.Visual(Scenes.Make("radar_fx", parent));
+        light.AddComponent(typeof(ParticleEmitter));
+        var fx = (RadarFX)light.AddComponent(typeof(RadarFX));
+        fx.transmitter = transmitter;
+        return fx;
+    }
+
+    static Color Tint(RadarFX fx) => fx.renderer.material.GetColor("_TintColor");
+
+    [Fact]
+    public void EveryFourSecondsAPingFliesTowardTheRadarTargetAndRadarLightsTintTheirUnits()
+    {
+        RadarFX hud = null, light = null;
+        Level.Load(extras: () =>
+        {
+            hud = Radar(Hud, true);
+            light = Radar(Level.Enemy(Vector3.right).transform, false);
+        }, settle: 4.1f);
+        var portal = GameObject.Find("portal_out").transform.position;
+        var ping = Assert.Single(Host.objects, o => o.name == "radar_marker(Clone)");
+        var angle = Vector3.Angle(ping.transform.position, portal);
+        Host.Run(1f);
+        // Speed 5 squared over the 90 degree arc: 25 degrees a second.
+        Assert.Equal(25, angle - Vector3.Angle(ping.transform.position, portal), 0);
+        Host.Run(0.4f);
+        Assert.False(ping);
+        Host.Run(2.6f);
+        Assert.Single(Host.objects, o => o.name == "radar_marker(Clone)");
+
+        Assert.Equal(Color.green, Tint(hud));
+        Assert.Equal(Color.green, Tint(light));
+        Assert.True(light.particleEmitter.emit);
+        Assert.InRange(light.particleEmitter.minEmission, 0.4f, 2f);
+        Assert.Empty(Debug.errors);
+    }
 }
