@@ -78,7 +78,7 @@ public class Helper : MonoBehaviour
 		// The spawn starts at once, but the text shows 0.66 seconds later.
 		yield return new WaitForSeconds(0.66f);
 
-		if (Common.@object.anchoredOn && currentIndex == 0) root.BroadcastMessage("OnShowHelper", Common.perks.tutorial[0]);
+		if (Common.@object.anchoredOn && currentIndex == 0) root.BroadcastMessage("OnShowHelper", Common.perks.tutorial[12]);
 		else root.BroadcastMessage("OnShowHelper", helpers[currentIndex].description);
 
 		root.BroadcastMessage("ResetButton", 10);
