@@ -41,31 +41,26 @@ public class HudTests
         var global = Level.Load(extras: PauseMenu);
         var player = global.plr_bS;
         var gun = player.uS.launcher;
+        void Paused(bool on)
+        {
+            Assert.Equal(on ? 0f : 1f, Common.tool.gameTimeScale);
+            Assert.Equal(on, global.cameraFocus);
+            Assert.Equal(on ? 7f : 8f, global.cameraHeight_cur);
+            Assert.All(new[] { 8, 10, 11, 17, 21 }, i => Assert.Equal(on, Shown(i)));
+            Assert.Equal(on, GameObject.Find("pause_splash").renderer.enabled);
+            Assert.Equal(!on, global._player.Find("tank_anim/jRoot").gameObject.active);
+            Assert.Equal(!on, player.myBars.Cast<Transform>().First().renderer.enabled);
+            Assert.Equal(!on, player.uS.bCanAttack);
+        }
         Stages.Tap(0);
-        Assert.Equal(0f, Common.tool.gameTimeScale);
-        Assert.True(global.cameraFocus);
-        Assert.Equal(7f, global.cameraHeight_cur);
-        Assert.All(new[] { 8, 10, 11, 17, 21 }, i => Assert.True(Shown(i), "button " + i));
-        Assert.False(global._player.Find("tank_anim/jRoot").gameObject.active);
-        Assert.False(player.myBars.Cast<Transform>().First().renderer.enabled);
-        Assert.False(player.uS.bCanAttack);
-        Assert.True(GameObject.Find("pause_splash").renderer.enabled);
-
+        Paused(true);
         Stages.Tap(0);
-        Assert.Equal(1f, Common.tool.gameTimeScale);
-        Assert.False(global.cameraFocus);
-        Assert.Equal(8f, global.cameraHeight_cur);
-        Assert.All(new[] { 8, 10, 11, 17, 21 }, i => Assert.False(Shown(i), "button " + i));
-        Assert.True(global._player.Find("tank_anim/jRoot").gameObject.active);
-        Assert.True(player.myBars.Cast<Transform>().First().renderer.enabled);
-        Assert.True(player.uS.bCanAttack);
+        Paused(false);
         Assert.NotSame(gun, player.uS.launcher);
         Assert.True(player.uS.launcher);
-        Assert.False(GameObject.Find("pause_splash").renderer.enabled);
 
         Host.Run(34f);
-        Assert.True(global.cameraFocus);
-        Assert.True(Shown(8));
+        Paused(true);
         Assert.Empty(Debug.errors);
     }
 
