@@ -89,6 +89,26 @@ public class HudTests
         Assert.Empty(Debug.errors);
     }
 
+    [Theory]
+    [InlineData(1, 4199, "Core X100", "Deadly Plasma Launcher\nUpgrade for 4200 points.")]
+    [InlineData(3, 99999, "Core X1000", "Deadly Plasma Launcher\nThe maximum upgrade is reached.")]
+    public void TheStoreSellsNoTierBeyondTheBountyOrPastTheTop(int tier, int bounty, string title, string description)
+    {
+        var global = Level.Load(prefs: () =>
+        {
+            PlayerPrefs.SetInt("weapon_1", tier);
+            PlayerPrefs.SetInt("pl_bounty", bounty);
+        }, extras: PauseMenu);
+        Stages.Tap(0);
+        Stages.Tap(8);
+        Assert.Equal(title, Stages.Title);
+        Assert.Equal(description, Stages.Description);
+        Stages.Tap(8);
+        Assert.Equal(tier, global.weaponStatus[1]);
+        Assert.Equal(bounty, global.bounty);
+        Assert.Equal(Enumerable.Range(0, 3).Select(i => i < tier).ToArray(), Bars(8));
+    }
+
     [Fact]
     public void ThePaidVersionBuysClonesUpToThree()
     {
