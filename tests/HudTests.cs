@@ -172,6 +172,7 @@ public class HudTests
         {
             PlayerPrefs.SetInt("megaXP", 1);
             PlayerPrefs.SetInt("pl_xp", 95);
+            // Every perk owned but the health ones, so health grade I is the only one to offer.
             for (var i = 0; i < 52; i++) PlayerPrefs.SetInt("perk_" + i, i == 0 || i > 3 ? 1 : 0);
         }, extras: PauseMenu);
         Drop("XP");
