@@ -28,7 +28,7 @@ public class WpnDetonator : MonoBehaviour
 		// tcS is set only when there is a target. Every direct-damage path checks myTarget first.
 		if (myTarget) tcS = (kb)myTarget.GetComponent(typeof(kb));
 		
-		if ((_freezeMod != 0) && (myTarget)) myTarget.SendMessage("OnFreeze", _freezeMod, SendMessageOptions.DontRequireReceiver);
+		if ((_freezeMod != 0) && (myTarget)) myTarget.SendMessage("OnFreeze", (int)_freezeMod, SendMessageOptions.DontRequireReceiver);
 		
 		// Example: damage_start 5 and damageDelta 3 give a base of 5 to 8, since the integer
 		// Random.Range excludes its max. That base is scaled by the multiplier and LevelUp, using

@@ -202,10 +202,10 @@ static class Level
         foreach (var name in new[] { "jRoot", "jBase", "jTurretAnim", "jTurret", "jGun", "jGunAnim" }) joint = Scenes.Make(name, joint).transform;
         joint.localPosition = new Vector3(0, 0.5f, 0);
         Scenes.Visual(joint.gameObject);
-        var magnet = Scenes.Make("magnet", player.transform);
+        var magnet = Scenes.Make("magnet", player.transform, 2);
         magnet.tag = "Magnet";
         magnet.AddComponent(typeof(MagnetInit));
-        Scenes.Make("sensor", player.transform).AddComponent(typeof(PlayerSensor));
+        Scenes.Make("sensor", player.transform, 2).AddComponent(typeof(PlayerSensor));
         Scenes.Visual(Scenes.Make("path_arrow", player.transform)).AddComponent(typeof(PathArrow));
         var cs = (kb)player.AddComponent(typeof(kb));
         cs.AnimationNode = tank.transform;
