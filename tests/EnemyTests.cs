@@ -10,11 +10,11 @@ public class EnemyTests
     static float ToPlayer(Component unit) => Vector3.Distance(unit.transform.position, Global.use._player.position);
 
     /// <summary>A sturdy enemy on the planet in the given direction, thinking with the brain given.</summary>
-    static UnitInit Unit(Vector3 direction, Type brain = null)
+    internal static UnitInit Unit(Vector3 direction, Type brain = null)
     {
         var enemy = Level.Enemy(direction);
         enemy.GetComponent<kb>().health_start = 500;
-        if (brain == typeof(BrainDrone))
+        if (brain != null && brain != typeof(BrainEnemy))
         {
             Host.DestroyNow(enemy);
             enemy.gameObject.AddComponent(brain);
@@ -115,13 +115,14 @@ public class EnemyTests
             unit.GetComponent<BrainEnemy>().kamikazeDamage = -2;
             unit.sensorDistance_min = 1;
         });
+        var speed = Player.uS.mySpeed_max;
         Assert.True(Until(() => unit.CompareTag("Corpse"), 5));
         Host.Run(0.2f);
         Assert.True(unit.cS.kamikazed > 0);
         Assert.True(Player.cS.health_cur < Player.cS.health_max);
         Assert.True(Player.uS.freezed);
         Assert.Equal(2, Player.uS.freeze_rank);
-        Assert.Equal(0.75f, Player.uS.mySpeed_max, 3);
+        Assert.Equal(0.5f * speed, Player.uS.mySpeed_max, 3);
         Assert.Empty(Debug.errors);
     }
 

@@ -5,13 +5,8 @@ using Xunit;
 
 public class SpawnerTests
 {
-    /// <summary>An alien prefab that does not heal, behaving as given.</summary>
-    static GameObject Alien(Behavior behavior) => Level.Prefab("alien", go =>
-    {
-        var brain = Level.Enemy(go);
-        brain.behavior = behavior;
-        brain.GetComponent<kb>().hp_regen_start = 0;
-    });
+    /// <summary>An alien prefab, behaving as given.</summary>
+    static GameObject Alien(Behavior behavior) => Level.Prefab("alien", go => Level.Enemy(go).behavior = behavior);
 
     /// <summary>A spawner as a level holds it: a marker above the planet in the given direction that places copies of the
     /// child at the spawn points of its index, one a second.</summary>
