@@ -21,11 +21,10 @@ public class HudTests
         return button;
     }
 
-    /// <summary>The rest of the level's HUD, hidden at first: the perk buttons, the pause splash and the pause menu (store,
-    /// return, quit, clones and the hotkeys switch).</summary>
+    /// <summary>The rest of the level's HUD, hidden at first: the pause splash and the pause menu (store, return, quit,
+    /// clones and the hotkeys switch).</summary>
     static void PauseMenu()
     {
-        Button(3).isDisabled = Button(4).isDisabled = true;
         Level.Colour(Scenes.Visual(Scenes.Make("pause_splash", Hud)));
         GameObject.Find("pause_splash").AddComponent(typeof(PauseSplash));
         Menu(8, -0.6f, 1);
@@ -170,7 +169,6 @@ public class HudTests
     {
         var global = Level.Load(prefs: () =>
         {
-            PlayerPrefs.SetInt("megaXP", 1);
             PlayerPrefs.SetInt("pl_xp", 95);
             // Every perk owned but the health ones, so health grade I is the only one to offer.
             for (var i = 0; i < 52; i++) PlayerPrefs.SetInt("perk_" + i, i == 0 || i > 3 ? 1 : 0);
@@ -219,7 +217,6 @@ public class HudTests
     {
         var global = Level.Load(prefs: () =>
         {
-            PlayerPrefs.SetInt("megaXP", 1);
             PlayerPrefs.SetInt("perk_43", 1);
             PlayerPrefs.SetInt("perk_49", 1);
             PlayerPrefs.SetInt("perk_51", 0);
@@ -236,7 +233,6 @@ public class HudTests
     {
         Level.Load(prefs: () =>
         {
-            PlayerPrefs.SetInt("megaXP", 1);
             PlayerPrefs.SetInt("pl_xp", 95);
             PlayerPrefs.SetInt("pl_bounty", 500);
             PlayerPrefs.SetInt("pl_rank", 2);
@@ -312,7 +308,6 @@ public class HudTests
         kb enemy = null;
         var global = Level.Load(prefs: () =>
         {
-            PlayerPrefs.SetInt("megaXP", 1);
             PlayerPrefs.SetInt("pl_xp", 50);
         }, extras: () =>
         {

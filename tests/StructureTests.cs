@@ -32,13 +32,11 @@ public class StructureTests
         return structure;
     }
 
-    static void Rewarded() => PlayerPrefs.SetInt("megaXP", 1);
-
     [Fact]
     public void AStructureScalesWithTheLevelArcsAtItsTargetPaysOnDeathAndLeavesItsWreck()
     {
         StructureInit tower = null;
-        Level.Load(prefs: Rewarded, extras: () =>
+        Level.Load(extras: () =>
         {
             tower = Structure(new Vector3(1, 1, 0));
             tower.teslaOffset = new Vector3(0, 2, 0);
@@ -69,7 +67,7 @@ public class StructureTests
     public void ACrystalCollectorDropsACrystalInsteadOfPaying()
     {
         StructureInit tower = null;
-        Level.Load(prefs: Rewarded, extras: () =>
+        Level.Load(extras: () =>
         {
             tower = Structure(Vector3.right);
             tower.crystalCollector = true;
@@ -90,11 +88,7 @@ public class StructureTests
     public void TouchingACrystalFillsTheCargoOrPaysBountyWithItsPickupEffect(bool cargo, int value, int held, int after, bool taken)
     {
         CollectableInit crystal = null;
-        Level.Load(prefs: () =>
-        {
-            Rewarded();
-            PlayerPrefs.SetInt("pl_cargo_cur", held);
-        }, extras: () =>
+        Level.Load(prefs: () => PlayerPrefs.SetInt("pl_cargo_cur", held), extras: () =>
         {
             crystal = Crystal(Scenes.Make("crystal"));
             crystal.transform.position = Level.Surface(Vector3.up, 0.3f);

@@ -56,7 +56,7 @@ public class TutorialTests
     [Fact]
     public void TheHelperWalksItsTwelveStepsAndFinishingWritesFinishedTutorial()
     {
-        Level.Load("tutorial", prefs: () => PlayerPrefs.SetInt("megaXP", 1), extras: Scene, settle: 3f);
+        Level.Load("tutorial", extras: Scene, settle: 3f);
         var helper = GameObject.Find("helper").GetComponent<Helper>();
         var tutorial = Common.perks.tutorial;
         Assert.Equal(Level.Surface(Vector3.up, 0.2f), helper.transform.position);
