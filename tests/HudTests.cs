@@ -57,9 +57,6 @@ public class HudTests
         Paused(false);
         Assert.NotSame(gun, player.uS.launcher);
         Assert.True(player.uS.launcher);
-
-        Host.Run(34f);
-        Paused(true);
         Assert.Empty(Debug.errors);
     }
 

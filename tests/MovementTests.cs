@@ -113,14 +113,16 @@ public class InputTests
     }
 
     [Fact]
-    public void HalfAMinuteWithoutInputGoesOfflineUntilTheNextTouch()
+    public void HalfAMinuteWithoutInputGoesOfflineAndPausesUntilTheNextTouch()
     {
-        Level.Load();
+        var global = Level.Load();
         Host.Run(26f);
         Assert.False(Pad.offline);
         Host.Run(8f);
         Assert.True(Pad.offline);
         Assert.Equal(0f, Common.tool.gameTimeScale);
+        Assert.True(global.cameraFocus);
+        Assert.True(GameObject.Find("button_0").GetComponent<ButtonInit>().buttonOn);
         Assert.Equal(Common.perks.achievements[20].description + " ", GameObject.Find("description").GetComponent<TextMesh>().text);
         Hold(new Vector2(900, 600), 1);
         Assert.False(Pad.offline);
