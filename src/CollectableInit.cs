@@ -88,7 +88,7 @@ public class CollectableInit : UnityEngine.MonoBehaviour
         if(!spawned)KillMe(2f);
         else owner.GetComponent<SpawnerInit>().Cleanup();
         //Если бот подобрал
-        if(!targetIsPlayer)_target.GetComponent<BrainEnemy>().CargoCollected();
+        if(!targetIsPlayer)_target.SendMessage("CargoCollected");
       }
       else if(targetIsPlayer)
       {

@@ -125,7 +125,7 @@ public class SpawnerInit : MonoBehaviour
 		{
 			if(g.CompareTag("Enemy"))
 			{
-				g.GetComponent<BrainEnemy>().SetPlayerLock();
+				g.SendMessage("SetPlayerLock");
 			}
 		}
 	}
@@ -246,10 +246,10 @@ public class SpawnerInit : MonoBehaviour
 			else
 			{
 				if(guardSpawner)
-					tempGO.GetComponent<BrainEnemy>().SetAsGuard(guardDistance);
+					tempGO.SendMessage("SetAsGuard", guardDistance);
 
 				if(childsLockedOnPlayer)
-					tempGO.GetComponent<BrainEnemy>().SetPlayerLock();
+					tempGO.SendMessage("SetPlayerLock");
 			}
 
 			if(isHelper)

@@ -156,6 +156,37 @@ public class EnemyTests
     }
 
     [Fact]
+    public void ADroneHarvesterShowsItsCargoAndAZergLocksASpawnersDronesOnThePlayer()
+    {
+        UnitInit harvester = null;
+        SpawnerInit spawner = null;
+        Level.Load(extras: () =>
+        {
+            harvester = Unit(new Vector3(1, 0.1f, 0), typeof(BrainDrone));
+            harvester.GetComponent<BrainDrone>().behavior = Behavior.Harvester;
+            StructureTests.Crystal(Scenes.Make("crystal")).transform.position = Level.Surface(new Vector3(1, 0.1f, 0.4f));
+            GameObject.Find("_camera").GetComponent<Global>().crystalCargoPrefab = Level.Sprite("crystal_cargo");
+            var drone = Level.Prefab("drone", go =>
+            {
+                Host.DestroyNow(Level.Enemy(go));
+                go.AddComponent(typeof(BrainDrone));
+            });
+            spawner = SpawnerTests.Spawner(Vector3.forward, drone);
+            spawner.numOfLiveChilds = 2;
+        });
+        Assert.True(Until(() => harvester.cS.cargo_cur == 1, 10));
+        Host.Run(0.1f);
+        Assert.Equal("crystal_cargo(Clone)", Assert.Single(harvester.transform.Find("anim_node/jRoot/jBody").Cast<Transform>()).name);
+        var drones = spawner.childs.Cast<GameObject>().ToList();
+        Assert.Equal(2, drones.Count);
+        spawner.OnZerg();
+        Assert.All(drones, d => Assert.Equal(Behavior.Locked, d.GetComponent<BrainDrone>().behavior));
+        Host.Run(1.5f);
+        Assert.All(drones, d => Assert.Same(Global.use._player, d.GetComponent<UnitInit>().myTarget));
+        Assert.Empty(Debug.errors);
+    }
+
+    [Fact]
     public void AFreezeRayHitSlowsItsTargetForAboutASecondAndTheFrostShows()
     {
         Level.Load(extras: () =>

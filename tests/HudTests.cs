@@ -155,6 +155,19 @@ public class HudTests
         }
     }
 
+    [Fact]
+    public void QuitFromThePauseMenuSavesTheBountyAsTheAppQuits()
+    {
+        var global = Level.Load(extras: PauseMenu);
+        global.GainBounty(100, true, true);
+        Stages.Tap(0);
+        Stages.Tap(11);
+        Assert.Equal("QUIT", Stages.Title);
+        Stages.Tap(11);
+        Assert.True(Application.quitRequested);
+        Assert.Equal(100, PlayerPrefs.GetInt("pl_bounty"));
+    }
+
     /// <summary>A bonus of the kind named, dropped on the tank for its magnet to pull in.</summary>
     internal static void Drop(string kind) =>
         Object.Instantiate(Host.resources["bonuses/bonus_" + kind], Level.Surface(Vector3.up, 0.5f), Quaternion.identity);

@@ -19,13 +19,21 @@ public class MenuTests
     static string Description => Stages.Description;
     static void Tap(int button) => Stages.Tap(button);
 
-    /// <summary>The menu; any other scene is noted as asked for and left empty.</summary>
-    static void Boot(System.Action<Common> setup = null)
+    /// <summary>The menu, loaded over the prefs written first; any other scene is noted as asked for and left empty.</summary>
+    static void Boot(System.Action<Common> setup = null, System.Action prefs = null)
     {
         Stages.Fresh(new Dictionary<string, System.Action> { ["menu"] = () => Scenes.Menu(Stages.Immortal) });
+        prefs?.Invoke();
         Host.LoadScene("menu");
         setup?.Invoke(Common.tool);
         Host.Run(2.5f);
+    }
+
+    /// <summary>A saved game that has reached the portal given.</summary>
+    static void Saved(int portalIndex)
+    {
+        PlayerPrefs.SetInt("pl_level", 1);
+        PlayerPrefs.SetInt("portalIndex", portalIndex);
     }
 
     static float SplashAlpha => GameObject.Find("splash").GetComponent<MeshFilter>().mesh.colors[0].a;
@@ -98,10 +106,10 @@ public class MenuTests
     [Fact]
     public void StartWithASavedGameAsksTwiceThenResetsAndGoesToTheMap()
     {
-        Boot(setup: _ =>
+        Boot(prefs: () =>
         {
             PlayerPrefs.SetInt("finishedTutorial", 1);
-            PlayerPrefs.SetInt("portalIndex", 7);
+            Saved(7);
         });
         Tap(1);
         Assert.Equal("START", Title);
@@ -122,7 +130,7 @@ public class MenuTests
         Boot();
         Tap(2);
         Assert.Equal("", Title);
-        Boot(setup: _ => PlayerPrefs.SetInt("portalIndex", 2));
+        Boot(prefs: () => Saved(2));
         Tap(2);
         Assert.Equal("CONTINUE", Title);
         Tap(2);
@@ -148,7 +156,7 @@ public class MenuTests
         Boot();
         Tap(9);
         Assert.Equal("", Title);
-        Boot(setup: _ => PlayerPrefs.SetInt("score", 1));
+        Boot(prefs: () => PlayerPrefs.SetInt("score", 1));
         Tap(9);
         Assert.Equal("ENTER", Title);
         Tap(9);
@@ -170,7 +178,7 @@ public class MenuTests
         Host.Run(1.5f);
         Assert.False(help.renderer.enabled);
         Assert.False(GameObject.Find("splash").renderer.enabled);
-        Boot(setup: _ => PlayerPrefs.SetInt("score", 1));
+        Boot(prefs: () => PlayerPrefs.SetInt("score", 1));
         Tap(7);
         Host.Run(1f);
         Assert.True(GameObject.Find("help_screen").renderer.enabled);

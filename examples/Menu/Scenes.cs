@@ -131,10 +131,11 @@ public static class Scenes
             Button(hud, indices[i], new Vector3(-0.6f + 1.2f * i / Math.Max(1, indices.Length - 1), -0.2f, 1));
     }
 
-    /// <summary>The menu: the common ground, its buttons, the texts and the help overlay.</summary>
+    /// <summary>The menu: the common ground, keeping a saved game, its buttons, the texts and the help overlay.</summary>
     public static Startup Menu(GameObject immortal)
     {
         var startup = Ground<Startup>(immortal);
+        startup.continueLastGame = true;
         var hud = GameObject.Find("_camera_hud").transform;
         Buttons(hud, 1, 2, 5, 6, 7, 9, 11, 12);
         TextPanel(hud);

@@ -23,8 +23,10 @@ namespace UnityEngine
         public static void LoadLevel(int index) =>
             Host.pendingLevel = index >= 0 && index < Host.scenes.Count ? Host.scenes[index] : "#" + index;
 
+        /// <summary>Sends OnApplicationQuit to every active object, then records the request.</summary>
         public static void Quit()
         {
+            foreach (var o in Host.objects.ToArray()) Host.Send(o, "OnApplicationQuit", null, false, false);
             quitRequested = true;
             Host.report?.Invoke("quit");
         }
