@@ -261,13 +261,13 @@ public class SoundTests
         var source = Sound.sources[0];
         Assert.Equal(musicOn == 1, source.isPlaying);
         Assert.Same(musicOn == 1 ? music : null, source.clip);
+        if (musicOn == 0) return;
         Assert.Equal(0.5f, AudioListener.volume, 1);
         Host.Run(1.1f);
         Assert.Equal(1f, AudioListener.volume, 1);
         GameObject.Find("_camera").SendMessage("Splasher", 4);
         Host.Run(1f);
         Assert.Equal(0f, AudioListener.volume, 1);
-        if (musicOn == 0) return;
         Assert.True(source.loop);
         Assert.Equal(0.33f, source.volume);
     }

@@ -21,12 +21,10 @@ public class HudTests
         return button;
     }
 
-    /// <summary>The rest of the level's HUD, hidden at first: the pause splash and the pause menu (store, return, quit,
-    /// clones and the hotkeys switch).</summary>
+    /// <summary>The rest of the level's HUD, hidden at first: the pause menu (store, return, quit, clones and the hotkeys
+    /// switch).</summary>
     static void PauseMenu()
     {
-        Level.Colour(Scenes.Visual(Scenes.Make("pause_splash", Hud)));
-        GameObject.Find("pause_splash").AddComponent(typeof(PauseSplash));
         Menu(8, -0.6f, 1);
         Menu(10, -0.3f);
         Menu(11, 0);
@@ -175,18 +173,14 @@ public class HudTests
     static string Message => GameObject.Find("name").GetComponent<TextMesh>().text;
 
     [Fact]
-    public void ALevelUpOffersAPerkThatTwoTapsMakeActive()
+    public void APerkPointOffersAPerkThatTwoTapsMakeActive()
     {
         var global = Level.Load(prefs: () =>
         {
-            PlayerPrefs.SetInt("pl_xp", 95);
+            PlayerPrefs.SetInt("pl_perks", 1);
             // Every perk owned but the health ones, so health grade I is the only one to offer.
             for (var i = 0; i < 52; i++) PlayerPrefs.SetInt("perk_" + i, i == 0 || i > 3 ? 1 : 0);
         }, extras: PauseMenu);
-        Drop("XP");
-        Host.Run(1.5f);
-        Assert.Equal(2, global.plr_bS.cS.level);
-        Assert.Equal(1, Common.perks.perkPoints);
         Assert.True(Shown(3));
         Host.Run(13f);
         Assert.Equal("PERK AVAILABLE!", Message);

@@ -237,7 +237,7 @@ static class Level
     }
 
     /// <summary>The level's HUD: Messager with its message panel, the texts, the bounty counter, the pause button and the perk buttons
-    /// (hidden until there are points to spend), and the splash's curtain and death textures.</summary>
+    /// (hidden until there are points to spend), the pause splash, and the splash's curtain and death textures.</summary>
     static void Hud()
     {
         var hud = GameObject.Find("_camera_hud");
@@ -254,6 +254,9 @@ static class Level
         Scenes.Button(hud.transform, 0, new Vector3(-0.6f, 0.4f, 1));
         Scenes.Button(hud.transform, 3, new Vector3(-0.4f, 0.4f, 1)).isDisabled = true;
         Scenes.Button(hud.transform, 4, new Vector3(-0.2f, 0.4f, 1)).isDisabled = true;
+        var pause = Scenes.Visual(Scenes.Make("pause_splash", hud.transform));
+        Colour(pause);
+        pause.AddComponent(typeof(PauseSplash));
         var splash = GameObject.Find("splash").GetComponent<Splash>();
         splash.texDefault = new Texture2D(1, 1, new[] { Color.black });
         splash.texDeath = new Texture2D(1, 1, new[] { Color.red });

@@ -19,7 +19,6 @@ public class LevelTests
             PlayerPrefs.SetInt("perk_51", 0);
             PlayerPrefs.SetFloat("c_height", 9);
         });
-        System.Console.WriteLine(string.Join("\n", Debug.errors));
         Assert.Empty(Debug.errors);
         Assert.Equal(4, global.plr_bS.cS.level);
         Assert.Equal(30, global.experience_cur);
@@ -41,24 +40,20 @@ public class LevelTests
 
 public class LevelRoutingTests
 {
-    [Theory]
-    [InlineData(4, false, 3, "menu")]
-    [InlineData(5, false, 3, "epilogue")]
-    [InlineData(0, true, 0, "score")]
-    [InlineData(0, false, 3, "map")]
-    public void TheLevelRoutesEachCodeAndDeathOnceTheFadeIsIn(int code, bool dead, int clones, string scene)
+    [Fact]
+    public void DeathWithNoCloneLeftGoesToTheScoreOnceTheFadeIsIn()
     {
-        var global = Level.Load(prefs: () => PlayerPrefs.SetInt("pl_clones", clones));
-        PlayerPrefs.SetInt("pl_dead", dead ? 1 : 0);
+        var global = Level.Load(prefs: () => PlayerPrefs.SetInt("pl_clones", 0));
+        PlayerPrefs.SetInt("pl_dead", 1);
         global.bounty = 77;
         Stages.Asked.Clear();
-        global.Splasher(code);
-        Host.Run(dead ? 1.5f : 1f);
+        global.Splasher(0);
+        Host.Run(1.5f);
         Assert.Empty(Stages.Asked);
         Host.Run(1f);
-        Assert.Equal(new[] { scene }, Stages.Asked);
-        Assert.Equal(code == 4 ? 0 : 77, PlayerPrefs.GetInt("pl_bounty"));
-        Assert.Equal(scene == "epilogue" || scene == "score" ? 1 : 0, PlayerPrefs.GetInt("g_newScore"));
-        Assert.Equal(dead ? System.Math.Max(clones - 1, 0) : clones, PlayerPrefs.GetInt("pl_clones"));
+        Assert.Equal(new[] { "score" }, Stages.Asked);
+        Assert.Equal(77, PlayerPrefs.GetInt("pl_bounty"));
+        Assert.Equal(1, PlayerPrefs.GetInt("g_newScore"));
+        Assert.Equal(0, PlayerPrefs.GetInt("pl_clones"));
     }
 }

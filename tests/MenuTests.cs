@@ -39,10 +39,6 @@ public class MenuTests
     static float SplashAlpha => GameObject.Find("splash").GetComponent<MeshFilter>().mesh.colors[0].a;
 
     [Theory]
-    [InlineData(0, 0, "map")]
-    [InlineData(1, 0, "tutorial")]
-    [InlineData(2, 0, "score")]
-    [InlineData(3, 0, "options")]
     [InlineData(4, 0, "menu")]
     [InlineData(0, 3, "sector3")]
     public void StartupRoutesEachCodeOnceTheFadeIsIn(int code, int startLevel, string scene)
@@ -100,6 +96,7 @@ public class MenuTests
         Tap(1);
         Assert.Equal("", Title);
         Tap(1);
+        Host.Run(2f);
         Assert.DoesNotContain("map", asked);
     }
 

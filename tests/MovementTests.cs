@@ -127,5 +127,6 @@ public class InputTests
         Hold(new Vector2(900, 600), 1);
         Assert.False(Pad.offline);
         Assert.Equal(0f, Pad.inactivePeriod);
+        Assert.Empty(Debug.errors);
     }
 }

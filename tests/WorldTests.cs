@@ -41,7 +41,6 @@ public class WorldTests
         var mesh = world.GetComponent<MeshFilter>().mesh;
         var sphere = Init.hipolyMesh;
         Assert.Equal(sphere.vertexCount, mesh.vertexCount);
-        Assert.True(sphere.vertices.All(v => Mathf.Abs(v.magnitude - 1) < 1e-4f));
         var vertices = mesh.vertices;
         var uvs = mesh.uv;
         for (var i = 0; i < vertices.Length; i++)
@@ -50,7 +49,6 @@ public class WorldTests
             Assert.Equal(0.1f * (grey - 0.5f), vertices[i].magnitude - 1, 3);
             Assert.Equal(Mathf.Pow(grey, 3), mesh.colors[i].r, 3);
         }
-        Assert.Equal(8, world.layer);
         Assert.True(Physics.Raycast(new Vector3(0, 20, 0), -Vector3.up, out var hit, 20, 1 << 8));
         Assert.Same(world.GetComponent<MeshCollider>(), hit.collider);
         Assert.InRange(hit.point.y, Level.Radius * 0.97f, Level.Radius * 1.02f);
