@@ -51,9 +51,9 @@ public class BrainDrone : MonoBehaviour {
 			_direction.y = 0;
 			_direction = myTransform.TransformDirection (_direction);
 			// Drops the push's component along the drone's local up axis so pushes only shift it
-			// sideways. The sum is then capped near half length, e.g. a sum of (2,0,0) becomes
+			// sideways. The sum is then capped at half length, e.g. a sum of (2,0,0) becomes
 			// (0.5,0,0).
-			uS.vDirection_evade = Vector3.Min (uS.vDirection_evade + _direction, (uS.vDirection_evade + _direction).normalized * 0.5f);
+			uS.vDirection_evade = Vector3.ClampMagnitude (uS.vDirection_evade + _direction, 0.5f);
 		}
 	}
 

@@ -59,10 +59,10 @@ public class BrainEnemy : UnityEngine.MonoBehaviour
 			_direction = myTransform.InverseTransformDirection(_direction);
 			_direction.y = 0;
 			_direction = myTransform.TransformDirection(_direction);
-			// Adds the push to the evade vector but caps each axis at the half-length normalized
-			// sum. For example, a sum of (2,0,0) becomes (1,0,0), so repeated pushes cannot build
-			// up unbounded sideways speed.
-			uS.vDirection_evade = UnityEngine.Vector3.Min(uS.vDirection_evade + _direction, (uS.vDirection_evade + _direction).normalized * 0.5f);
+			// Adds the push to the evade vector but caps its length at half a unit. For example, a
+			// sum of (2,0,0) becomes (0.5,0,0), so repeated pushes cannot build up unbounded
+			// sideways speed.
+			uS.vDirection_evade = UnityEngine.Vector3.ClampMagnitude(uS.vDirection_evade + _direction, 0.5f);
 		}
 	}
 	public virtual void OnTriggerEnter(UnityEngine.Collider result)

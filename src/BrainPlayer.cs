@@ -151,7 +151,7 @@ public class BrainPlayer : MonoBehaviour {
 	public virtual IEnumerator CommonLoop()
 	{
 		while (myTransform) {
-			if (Global.use.sensorTargets.Count > 1) {
+			if (Global.use.sensorTargets.Count > 0) {
 				OnSensorUpdate(); 
 			} else if (Global.use.sensorTargets.Count == 0) {
 				cS.aggro = false;
@@ -376,11 +376,11 @@ public class BrainPlayer : MonoBehaviour {
 				lS.myUnit = myTransform;
 				lS.uS = uS;
 			}
+		}
 
-			if (_onTheFly) {
-				yield return new WaitForSeconds(0.4F);
-				uS.bCanAttack = true;
-			}
+		if (_onTheFly) {
+			yield return new WaitForSeconds(0.4F);
+			uS.bCanAttack = true;
 		}
 	}
 	

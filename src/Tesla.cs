@@ -572,6 +572,8 @@ public IEnumerator BuildBolt(cBolt _bolt) {
     mesh.uv = uvs;
     mesh.colors = colors;
     _bolt.mf = _bolt.t.GetComponent<MeshFilter>();
+    // The mesh of the bolt's last build is freed, as this one takes its place.
+    if(_bolt.mf.sharedMesh) Destroy(_bolt.mf.sharedMesh);
     _bolt.mf.mesh = mesh;
     _bolt.t.renderer.enabled = true;
     _bolt.builded = true;

@@ -195,7 +195,7 @@ public class WpnLauncher : MonoBehaviour
 			vShotDir = (uS.vTargetPos + uS.vPrediction - myTransform.position);
 					
 			// Fires only when facing within fireAccuracy degrees of the predicted aim point.
-			if (Mathf.Acos(Vector3.Dot(myTransform.forward, vShotDir.normalized)) * Mathf.Rad2Deg < fireAccuracy)
+			if (Mathf.Acos(Mathf.Clamp(Vector3.Dot(myTransform.forward, vShotDir.normalized), -1f, 1f)) * Mathf.Rad2Deg < fireAccuracy)
 			if (melee)
 			{
 				// Melee fires only inside 1.4 times the minimum sensor distance.

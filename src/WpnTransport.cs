@@ -246,8 +246,9 @@ public class WpnTransport : MonoBehaviour
             myTransform.renderer.enabled = false;
             if ((bool)fxPrefab)
             {
-                // The effect appears at the last raycast hit point.
-                GameObject fxDeath = (GameObject)UnityEngine.Object.Instantiate(fxPrefab, hit.point, Common.@object._camera.rotation);
+                // The effect appears at the last raycast hit point, or where the shot is when
+                // its last raycast hit nothing.
+                GameObject fxDeath = (GameObject)UnityEngine.Object.Instantiate(fxPrefab, hit.collider ? hit.point : myTransform.position, Common.@object._camera.rotation);
                 if (!(bool)myTarget)
                 {
                     // A shot that ends without a target leaves an effect 1.5 times its own x

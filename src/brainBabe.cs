@@ -71,11 +71,9 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 		_direction = myTransform.InverseTransformDirection (_direction);
 		_direction.y = 0;
 		_direction = myTransform.TransformDirection (_direction);
-		// Adds the push to the current evade vector, then takes the component-wise minimum with
-		// that sum scaled to length 0.5. This caps positive components but leaves large negative
-		// ones unclamped. Example: a sum of (2, 0, 0) becomes (0.5, 0, 0), while (-2, 0, 0) stays
-		// (-2, 0, 0).
-		uS.vDirection_evade = UnityEngine.Vector3.Min (uS.vDirection_evade + _direction, (uS.vDirection_evade + _direction).normalized * 0.5f);
+		// Adds the push to the current evade vector and caps the sum at length 0.5. Example: a
+		// sum of (2, 0, 0) becomes (0.5, 0, 0), and (-2, 0, 0) becomes (-0.5, 0, 0).
+		uS.vDirection_evade = UnityEngine.Vector3.ClampMagnitude (uS.vDirection_evade + _direction, 0.5f);
 	}
 
 	public virtual void OnTriggerStay (UnityEngine.Collider result)
@@ -285,8 +283,8 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 			Common.sound.OnSound (3, 1.3f + 0.2f * UnityEngine.Random.value, myTransform.position);
 			cS.cargo_cur = UnityEngine.Mathf.Max (checked (cS.cargo_cur - 1), 0);
 			uS.state = State.Home;
+			((UnityEngine.Component)parasite.root).GetComponent<Parasite> ().KickBack ();
 		}
-		((UnityEngine.Component)parasite.root).GetComponent<Parasite> ().KickBack ();
 	}
 
 	public virtual System.Collections.IEnumerator Sensor ()
@@ -373,7 +371,7 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 	{
 		uS.AnchorUpdate ();
 		uS.UnitUpdate ();
-		if ((bool)(UnityEngine.Object)myBarScript.t) {
+		if ((bool)myBarScript && (bool)(UnityEngine.Object)myBarScript.t) {
 			// Cargo is scaled to a 0–100 percentage before the integer division. Example: 3 of 4
 			// gives 300 / 4 = 75. A cargo_max of 0 would divide by zero here.
 			Global.use.UiBarUpdate (myTransform, 0.4f, myBarScript, (float)(checked (cS.cargo_cur * 100) / cS.cargo_max), true);

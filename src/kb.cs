@@ -144,7 +144,7 @@ public class kb : MonoBehaviour
 		{
 			// Ticks once per second and is skipped while the game time scale is 0. Outside aggro
 			// and the attacked window, the rate is scaled by nonAggroRegenModifier.
-			if(Common.tool.gameTimeScale != 0 && health_cur < health_max && health_cur >= 0)
+			if(Common.tool.gameTimeScale != 0 && health_cur < health_max && health_cur > 0)
 				health_cur = Mathf.Clamp(health_cur+hp_regen_rate*(aggro || attacked ? 1.0f : Global.use.nonAggroRegenModifier), 0.0f, health_max);
 
 			yield return new WaitForSeconds(1f);

@@ -43,9 +43,10 @@ public class BossTests
     public void TheBabeTakesThePlayersCargoBringsThePortalOnlineChargesItAndGuardsIt()
     {
         UnitInit babe = null;
+        Parasite parasite = null;
         Level.Load(prefs: Loaded, extras: () =>
         {
-            Parasite(new Vector3(0, -1, 0.2f));
+            parasite = Parasite(new Vector3(0, -1, 0.2f));
             babe = Babe(new Vector3(0.1f, 1, 0));
             var spot = new Vector3(0, 1, 0.4f);
             var portal = GameObject.Find("portal_out");
@@ -63,6 +64,7 @@ public class BossTests
         Host.Run(3.5f);
         Assert.True(portal.isActive);
         Assert.True(Vector3.Distance(babe.transform.position, portal.transform.position) < 2.5f);
+        Assert.Equal(0, parasite.aggro_cur);
         Assert.Empty(Debug.errors);
     }
 
@@ -87,6 +89,8 @@ public class BossTests
         Host.Run(3f);
         Assert.Equal(State.Wait, babe.state);
         Assert.True(Vector3.Distance(babe.transform.position, Global.use._player.position) < 7.5f);
+        for (var i = 0; i < 3; i++) babe.SendMessage("OnPush", -Vector3.right);
+        Assert.InRange(babe.vDirection_evade.magnitude, 0.49f, 0.501f);
     }
 
     [Fact]
@@ -100,6 +104,7 @@ public class BossTests
             parasite = Parasite(under);
             enemy = Level.Enemy(new Vector3(-1, 0, 0.5f)).GetComponent<kb>();
             enemy.events = new[] { new cEvent { type = GameEventType.OnDeath, action = GameEventAction.ParasiteKickback } };
+            Babe(new Vector3(-1, 0, -0.5f)).GetComponent<BrainBabe>().myBarPrefab = null;
         });
         var hazard = GameObject.Find("hazardZone").transform;
         Assert.Equal(0, parasite.aggro);

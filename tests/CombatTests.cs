@@ -28,6 +28,13 @@ public class CombatTests
         Assert.Same(Host.resources["weapons/transport/w_t_beam_1"], Player.uS.transportPrefab);
         Assert.Equal("w_l_beam(Clone)", Assert.Single(gun.Cast<Transform>()).name);
         Assert.True(Player.uS.bCanAttack);
+
+        Global.use.weaponStatus[5] = 1;
+        Global.use.weaponSelected = 5;
+        Player.StartCoroutine_Auto(Player.WeaponInit(true));
+        Host.Run(1f);
+        Assert.Null(Player.uS.transportPrefab);
+        Assert.True(Player.uS.bCanAttack);
     }
 
     static Vector3 Ahead(float distance) => new Vector3(0, Mathf.Cos(distance / Level.Radius), Mathf.Sin(distance / Level.Radius));
@@ -55,6 +62,11 @@ public class CombatTests
         Host.Run(2f);
         Assert.True(enemy.CompareTag("Corpse"));
         Assert.Equal(0, enemy.health_cur);
+
+        var charge = (GameObject)Host.resources["weapons/transport/w_t_magma"];
+        charge.GetComponent<WpnTransport>().fxPrefab = Level.ExplosionFx;
+        ((GameObject)Object.Instantiate(charge, Level.Surface(Vector3.up, 2), Quaternion.LookRotation(Vector3.up))).SendMessage("OnCreate", Player.transform);
+        Assert.True(EnemyTests.Until(() => Host.objects.Any(o => o.name == "explosion_fx(Clone)" && o.transform.position.magnitude > Level.Radius + 4), 2));
         Assert.Empty(Debug.errors);
     }
 

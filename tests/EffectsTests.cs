@@ -97,6 +97,7 @@ public class LightningTests
         Assert.Equal(2, synapses.Length);
         Assert.All(synapses, s => Assert.InRange(s.selfRebuildTime, 3, 33));
         var shapes = synapses.Select(s => s.nodes.Select(n => n.point).ToArray()).ToArray();
+        var meshes = synapses.Select(s => s.mf.sharedMesh).ToArray();
 
         Host.Run(36f);
         for (var i = 0; i < 2; i++)
@@ -106,6 +107,7 @@ public class LightningTests
             Assert.NotEqual(shapes[i][1], s.nodes[1].point);
             Assert.Equal(shapes[i][0], s.nodes[0].point);
             Assert.Equal(shapes[i].Last(), s.nodes.Last().point);
+            Assert.False(meshes[i]);
         }
         Assert.Empty(Debug.errors);
     }

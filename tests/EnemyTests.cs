@@ -58,6 +58,8 @@ public class EnemyTests
         Assert.InRange(ToPlayer(unit), 1.5f, 3);
         Assert.True(unit.bCanAttack);
         Assert.True(Player.cS.health_cur < Player.cS.health_max);
+        for (var i = 0; i < 3; i++) unit.SendMessage("OnPush", -Vector3.right);
+        Assert.InRange(unit.vDirection_evade.magnitude, 0.49f, 0.501f);
         Assert.Empty(Debug.errors);
     }
 

@@ -37,6 +37,7 @@ public class LevelEndTests
         Assert.True(global._player.CompareTag("Corpse"));
         Assert.Equal(1, PlayerPrefs.GetInt("pl_dead"));
         Host.Run(1f);
+        Assert.Equal(0, global.plr_bS.cS.health_cur);
         var splash = GameObject.Find("splash");
         Assert.Same(splash.GetComponent<Splash>().texDeath, splash.renderer.material.mainTexture);
         Stages.Asked.Clear();
