@@ -47,6 +47,7 @@ public class BonusInit : UnityEngine.MonoBehaviour
   //притянуться на цель
   public virtual IEnumerator Magnet(Transform _target)
   {
+    if(magneted) yield break;
     magneted = true;
     // Without the collider the trigger callbacks stop starting Magnet again, and without the
     // rigidbody physics cannot pull the item off its flight.

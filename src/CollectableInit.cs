@@ -111,6 +111,7 @@ public class CollectableInit : UnityEngine.MonoBehaviour
       Destroy(rigidbody);
       myTransform.tag="Corpse";
       if(!spawned)KillMe(2f);
+      else owner.GetComponent<SpawnerInit>().Cleanup();
     }
 
   }

@@ -265,6 +265,7 @@ public class Common : MonoBehaviour
         PlayerPrefs.SetInt("g_soundOn", !soundOn ? 0 : 1);
         PlayerPrefs.SetInt("g_musicOn", !musicOn ? 0 : 1);
         PlayerPrefs.SetInt("g_dPadOn", !dPadOn ? 0 : 1);
+        PlayerPrefs.SetInt("g_hotkeysOn", !hotkeysOn ? 0 : 1);
         PlayerPrefs.SetInt("g_anchoredOn", !anchoredOn ? 0 : 1);
         PlayerPrefs.SetInt("g_invertCameraOn", !invertCameraOn ? 0 : 1);
         PlayerPrefs.SetInt("g_language", currentLanguageIndex);
@@ -730,7 +731,7 @@ public class Common : MonoBehaviour
         while (t < 1f && _t)
         {
             t += Time.deltaTime * (1f / _timer);
-            _t.localScale = Vector3.one * (_from + (_to - _from) * t);
+            _t.localScale = Vector3.one * (_from + (_to - _from) * Mathf.Clamp01(t));
             yield return null;
         }
     }
@@ -746,7 +747,7 @@ public class Common : MonoBehaviour
         while (t < 1f && _t)
         {
             t += Time.deltaTime * (1f / _timer);
-            _t.localScale = Vector3.one * (_from + (_to - _from) * t);
+            _t.localScale = Vector3.one * (_from + (_to - _from) * Mathf.Clamp01(t));
             // _twist is in degrees per second around the local Y axis. Zero skips the rotation.
             if (_twist != 0)
                 _t.Rotate(0f, _twist * Time.deltaTime, 0f);

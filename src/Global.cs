@@ -841,6 +841,7 @@ public class Global : MonoBehaviour
 
     public virtual void OrientOnSurface(bool _bByNormal, Transform _my, float _myHeight, Vector3 _vDirection)
     {
+        this.enableMove = 1;
         if (Physics.Raycast(_my.position + _my.up, -_my.up, out this.hit, 2, this.layerMask) && _bByNormal != false)
             this.vNormal = this.hit.normal;
         else

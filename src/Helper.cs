@@ -99,7 +99,7 @@ public class Helper : MonoBehaviour
 		}
 		if (_pause) yield break;
 		yield return new WaitForSeconds(0.5f);
-		if (tempIndex == currentIndex) root.BroadcastMessage("OnShowHelper", helpers[currentIndex].description);
+		if (tempIndex == currentIndex && currentIndex < helpers.Length) root.BroadcastMessage("OnShowHelper", helpers[currentIndex].description);
 	}
 	
 	public IEnumerator SelfTargeting()

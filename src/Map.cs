@@ -198,7 +198,7 @@ public class Map : MonoBehaviour
         {
             // Each trace starts at the previous level and is sent toward the current one every
             // 1.45 seconds.
-            marker = (GameObject)Instantiate(markerPrefab, levels[Common.@object.levelProgress - 1].position, myTransform.rotation);
+            marker = (GameObject)Instantiate(markerPrefab, levels[Mathf.Max(Common.@object.levelProgress - 1, 0)].position, myTransform.rotation);
             marker.transform.localScale *= 2.2f;
             marker.SendMessage("OnTrace", levels[Common.@object.levelProgress].position);
             yield return new WaitForSeconds(1.45f);
@@ -221,7 +221,7 @@ public class Map : MonoBehaviour
         Vector2 vOffset_prev = vOffset;
         Vector2 vOffset_res = new Vector2();
 
-        var beacon = GameObject.Find("beaconFX").transform;
+        var beacon = GameObject.Find("beaconFX") ? GameObject.Find("beaconFX").transform : null;
         if (beacon)
         {
             int rnd1, rnd2;

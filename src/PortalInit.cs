@@ -93,7 +93,7 @@ public class PortalInit : MonoBehaviour
 			yield break;
 			
 		// Leaving resets both charge and teleport progress. The two fades run one after the other
-		// (0.4 s), and the bars count as hidden only after both.
+		// (0.4 s), and the bars count as hidden only after both, unless the player came back.
 		if(result.CompareTag("Player"))
 		{
 			enableOperation = false;
@@ -102,11 +102,13 @@ public class PortalInit : MonoBehaviour
 			if(myCapacityBarScript)
 			{
 				yield return Common.tool.StartCoroutine(Common.tool.BarFade(myCapacityBarScript, myCapacityBarScript.alpha_min, 0, 0.2f));
+				if (enableOperation) yield break;
 				myCapacityBarScript.t.renderer.enabled = false;
 			}
 			if(myPortalBarScript)
 			{
 				yield return Common.tool.StartCoroutine(Common.tool.BarFade(myPortalBarScript, myPortalBarScript.alpha_min, 0, 0.2f));
+				if (enableOperation) yield break;
 				myPortalBarScript.t.renderer.enabled = false;
 			}
 			barIsVisible = false;

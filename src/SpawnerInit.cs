@@ -233,8 +233,8 @@ public class SpawnerInit : MonoBehaviour
 			if(Global.use.spawnPrefab)
 			{
 				Instantiate(Global.use.spawnPrefab, spawnPos, Quaternion.identity);
-				firstSpawn = true;
 			}
+			firstSpawn = true;
 			
 			childsSpawned ++;
 			

@@ -45,16 +45,16 @@ public class StructureInit : MonoBehaviour {
 		EventCheck(GameEventType.OnDeath);
 		if (Global.use._player) Global.use._player.SendMessage("OnSensorUpdate", SendMessageOptions.DontRequireReceiver);
 		kb playerInfo = null;
-		playerInfo = (kb)Global.use._player.GetComponent(typeof(kb));
+		if (Global.use._player) playerInfo = (kb)Global.use._player.GetComponent(typeof(kb));
 		GameObject crystal = null;
 		if (crystalCollector) {
 			if (Global.use.crystalPrefab) crystal = (GameObject)GameObject.Instantiate(Global.use.crystalPrefab, myTransform.position + myTransform.up * crystalOffsetY, myTransform.rotation);
 			if (crystal) crystal.transform.localScale = crystal.transform.localScale * 1.2f;
 		}
 		else if (cS.bonusQuota != 0) {
-			// XP and the bonus drop are given only while the structure's level plus 3 exceeds the
-			// player's level; bounty is paid regardless.
-			if (3 + cS.level - playerInfo.level > 0) {
+			// XP and the bonus drop are given only while there is a player and the structure's
+			// level plus 3 exceeds the player's level; bounty is paid regardless.
+			if (playerInfo && 3 + cS.level - playerInfo.level > 0) {
 				Global.use.GainXP(myTransform, cS.level * cS.bonusQuota);
 				// The bonus drops when the random value is at most bonusChance, so 0 never drops
 				// and 1 always does.

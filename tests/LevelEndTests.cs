@@ -18,7 +18,11 @@ public class LevelEndTests
         });
         Stages.Asked.Clear();
         Host.Run(2.5f);
-        Assert.True(GameObject.Find("portal_out").GetComponent<PortalInit>().isActive);
+        var portal = GameObject.Find("portal_out").GetComponent<PortalInit>();
+        Assert.True(portal.isActive);
+        portal.StartCoroutine(portal.OnTriggerExit(global._player.collider));
+        Host.Step(0.1f);
+        portal.OnTriggerEnter(global._player.collider);
         Host.Run(3.3f);
         Assert.False(global._player.gameObject.active);
         Host.Run(2f);

@@ -47,12 +47,14 @@ public class MapTests
         Assert.Equal(new[] { "map", "sector2" }, Stages.Asked);
     }
 
-    [Fact]
-    public void TheStartNodeIsNoLevelToJumpTo()
+    [Theory]
+    [InlineData(7)]
+    [InlineData(0)]
+    public void TheStartNodeIsNoLevelToJumpTo(int portalIndex)
     {
-        Load(7);
+        Load(portalIndex);
         Tap(Node(0));
-        Assert.Equal(7, Common.@object.portalIndex);
+        Assert.Equal(portalIndex, Common.@object.portalIndex);
         Assert.Equal("UNREACHABLE", Stages.Title);
         Tap(Node(0));
         Host.Run(1.5f);

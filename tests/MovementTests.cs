@@ -34,6 +34,9 @@ public class MovementTests
         var global = Level.Load();
         var player = global._player;
         var start = player.position;
+        var stray = Scenes.Make("stray").transform;
+        stray.position = new Vector3(0, 0, 100);
+        global.OrientOnSurface(false, stray, 1, Vector3.forward);
         Drag(3f, (new Vector2(208, 128), Vector2.zero));
         Assert.True(player.position.x - start.x > 2, "moved " + (player.position - start));
         Assert.InRange(player.position.magnitude, Level.Radius - 0.3f, Level.Radius + 0.3f);

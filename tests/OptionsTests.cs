@@ -36,11 +36,13 @@ public class OptionsTests
         Stages.Tap(24);
         Assert.Equal("rotation is normal", Stages.Description);
         Assert.Equal(1, PlayerPrefs.GetInt("g_detailOn"));
+        Stages.Tap(21);
+        Assert.False(Common.@object.hotkeysOn);
 
         Stages.Tap(10);
         Assert.Equal("RETURN", Stages.Title);
         Stages.Tap(10);
-        foreach (var (key, value) in new[] { ("g_detailOn", 0), ("g_musicOn", 0), ("g_soundOn", 0), ("g_dPadOn", 1), ("g_anchoredOn", 0), ("g_invertCameraOn", 0) })
+        foreach (var (key, value) in new[] { ("g_detailOn", 0), ("g_musicOn", 0), ("g_soundOn", 0), ("g_dPadOn", 1), ("g_hotkeysOn", 0), ("g_anchoredOn", 0), ("g_invertCameraOn", 0) })
             Assert.Equal(value, PlayerPrefs.GetInt(key));
         Host.Run(2f);
         Assert.Equal(new[] { "options", "menu" }, Stages.Asked);

@@ -72,6 +72,9 @@ public class RewardTests
     public void BonusesInTheMagnetFlyInAndGiveTheirValueWhileAnUnclaimedOneBlinksOut()
     {
         Load(0);
+        var magnet = Scenes.Make("magnet", Global.use._player, 2);
+        magnet.tag = "Magnet";
+        ((MagnetInit)magnet.AddComponent(typeof(MagnetInit))).RebuildMagnet(2);
         var player = Global.use.plr_bS.cS;
         player.health_cur = 20;
         var at = Global.use._player.position + Global.use._player.up * 0.5f;

@@ -43,12 +43,15 @@ public class SpawnerTests
     static bool AtPoint(GameObject child, int index) =>
         Global.use.spawnpoints.Any(p => p.index == index && Vector3.Distance(p.position, child.transform.position) < 0.3f);
 
-    [Fact]
-    public void ASpawnerPlacesItsChildrenAtItsSpawnPointsAndReplacesTheDeadUpToItsLimit()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ASpawnerPlacesItsChildrenAtItsSpawnPointsAndReplacesTheDeadUpToItsLimit(bool spawnEffect)
     {
         SpawnerInit spawner = null;
         Level.Load(extras: () =>
         {
+            if (!spawnEffect) GameObject.Find("_camera").GetComponent<Global>().spawnPrefab = null;
             spawner = Spawner(Vector3.right, Alien(Behavior.Turret));
             spawner.numOfLiveChilds = 2;
             spawner.numOfChilds = 3;

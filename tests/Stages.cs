@@ -88,9 +88,9 @@ static class Stages
     {
         Scenes.Ground<Finish>(Immortal);
         var hud = GameObject.Find("_camera_hud").transform;
-        Scenes.Buttons(hud, 13, 14, 16, 19, 24, 15, 10);
+        Scenes.Buttons(hud, 13, 14, 16, 19, 24, 21, 15, 10);
         // The toggles stay pressable when off: their isActive only shows the state.
-        foreach (var index in new[] { 13, 14, 16, 19, 24 }) GameObject.Find("button_" + index).GetComponent<ButtonInit>().alwaysActive = true;
+        foreach (var index in new[] { 13, 14, 16, 19, 24, 21 }) GameObject.Find("button_" + index).GetComponent<ButtonInit>().alwaysActive = true;
         Scenes.TextPanel(hud);
         World(5, false);
     }

@@ -104,24 +104,26 @@ public class StructureTests
         Assert.Empty(Debug.errors);
     }
 
-    [Fact]
-    public void ASpawnersCrystalsLieUnderItAndAreReplacedAsThePlayerTakesThem()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ASpawnersCrystalsLieUnderItAndAreReplacedAsThePlayerTakesThem(bool cargo)
     {
         SpawnerInit spawner = null;
         Level.Load(extras: () =>
         {
-            spawner = SpawnerTests.Spawner(Vector3.up, Level.Prefab("crystal", go => Crystal(go)));
+            spawner = SpawnerTests.Spawner(Vector3.up, Level.Prefab("crystal", go => Crystal(go).canCargo = cargo));
             spawner.spawnerIndex = 9;
             spawner.spawnRadius = 0.3f;
             spawner.numOfChilds = 3;
         });
         var crystal = (GameObject)spawner.childs[0];
         Assert.Same(spawner.transform, crystal.transform.parent);
-        Assert.True(EnemyTests.Until(() => Global.use.plr_bS.cS.cargo_cur == 1, 2));
+        Assert.True(EnemyTests.Until(() => crystal.CompareTag("Corpse"), 2));
         Assert.Empty(spawner.childs);
         Host.Run(6f);
         Assert.False(crystal);
-        Assert.Equal(3, Global.use.plr_bS.cS.cargo_cur);
+        Assert.Equal(cargo ? 3 : 0, Global.use.plr_bS.cS.cargo_cur);
         Assert.False(spawner.isActive);
         Assert.Empty(Debug.errors);
     }

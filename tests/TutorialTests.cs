@@ -30,7 +30,7 @@ public class TutorialTests
         spawns.spawnerIndex = 9;
         spawns.numOfLiveChilds = 1;
         spawns.numOfChilds = -1;
-        spawns.spawnRadius = 0.5f;
+        spawns.spawnRadius = 1f;
         var helper = Scenes.Make("helper", GameObject.Find("_camera_hud").transform);
         var trigger = (SphereCollider)helper.AddComponent(typeof(SphereCollider));
         trigger.isTrigger = true;
