@@ -86,19 +86,19 @@ public class BrainDrone : MonoBehaviour {
 	}
 
 	public virtual Transform		TargetClosestCollectable(){
-		var	_f = GameObject.FindGameObjectsWithTag ("Collectable");
-		GameObject _o = null;
+		var	_collectables = GameObject.FindGameObjectsWithTag ("Collectable");
+		GameObject _closest = null;
 		float _mag = Mathf.Infinity;
-		foreach (GameObject _g in _f)
+		foreach (GameObject _g in _collectables)
 			if (_g.layer == 15) {
 				var	_difference = _g.transform.position - myTransform.position;
 				var	_curDistance = _difference.sqrMagnitude;
 				if (_curDistance < _mag) {
-					_o = _g;
+					_closest = _g;
 					_mag = _curDistance;
 				}
 			}
-		return !_o ? null : _o.transform;
+		return !_closest ? null : _closest.transform;
 	}
 
 	public virtual void 			NodeReset(){
@@ -126,10 +126,10 @@ public class BrainDrone : MonoBehaviour {
 
 			// Turns the approach direction 45 degrees left or right at random, so evading drones
 			// circle the player instead of backing straight off.
-			var __f = qTemp.eulerAngles.y + (Random.value >= 0.5f ? -45 : 45);
-			var __v = qTemp.eulerAngles;
-			__v.y = __f;
-			qTemp.eulerAngles = __v;
+			var angle = qTemp.eulerAngles.y + (Random.value >= 0.5f ? -45 : 45);
+			var euler = qTemp.eulerAngles;
+			euler.y = angle;
+			qTemp.eulerAngles = euler;
 			vTemp = qTemp * Vector3.forward * vTemp.magnitude;
 			// The result is normalized to length 20 about the origin, so the evade node lands at a
 			// fixed radius from the world centre.
@@ -138,10 +138,10 @@ public class BrainDrone : MonoBehaviour {
 
 		} else if (uS.state == State.Move) {
 			qTemp = Quaternion.identity;
-			var __f = qTemp.eulerAngles.y + Random.value * 360;
-			var __v = qTemp.eulerAngles;
-			__v.y = __f;
-			qTemp.eulerAngles = __v;
+			var angle = qTemp.eulerAngles.y + Random.value * 360;
+			var euler = qTemp.eulerAngles;
+			euler.y = angle;
+			qTemp.eulerAngles = euler;
 			vTemp = Global.use._player.TransformPoint (qTemp * Vector3.forward * 0.5f * (uS.sensorDistance_min + uS.sensorDistance_max));
 			// Adds half of the point to itself, so the node is placed at 1.5 times the
 			// player-relative point.

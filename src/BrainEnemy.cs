@@ -87,7 +87,7 @@ public class BrainEnemy : UnityEngine.MonoBehaviour
 		// The level is cumulative. Each call adds the current level offset again, so calling this
 		// more than once raises the level further.
 		cS.level = cS.level + Common.@object.levelCurrent;
-		cS.health_max = UnityEngine.Mathf.Round((float)cS.health_start * Global.use.LevelUp(cS.level));
+		cS.health_max = UnityEngine.Mathf.Round(cS.health_start * Global.use.LevelUp(cS.level));
 		// Regeneration scales linearly with level, so at level 0 there is no regeneration.
 		cS.hp_regen_rate = cS.hp_regen_start * cS.level;
 		uS.mySpeed_max = uS.mySpeed_start;
@@ -127,7 +127,7 @@ public class BrainEnemy : UnityEngine.MonoBehaviour
 		{
 			huntPeriod = huntPeriod_default;
 			uS.closingDistance = closingCoeff;
-			uS.myNode.position = Global.use.PointOnGround(UnityEngine.Random.onUnitSphere * (float) 20,Common.@object._world.position, uS.myHeight_goal);
+			uS.myNode.position = Global.use.PointOnGround(UnityEngine.Random.onUnitSphere * 20,Common.@object._world.position, uS.myHeight_goal);
 		}
 		else if (uS.state == State.Home)
 		{
@@ -156,7 +156,7 @@ public class BrainEnemy : UnityEngine.MonoBehaviour
 			vTemp = qTemp * UnityEngine.Vector3.forward * vTemp.magnitude;
 			// The result is normalized to length 20, so the point is placed 20 units out along
 			// that direction.
-			vTemp = (vTemp + myTransform.position).normalized * (float) 20;
+			vTemp = (vTemp + myTransform.position).normalized * 20;
 			uS.myNode.position = Global.use.PointOnGround(vTemp, Common.@object._world.position, uS.myHeight_goal);
 		}
 		else if (uS.state == State.Move)
@@ -387,7 +387,7 @@ public class BrainEnemy : UnityEngine.MonoBehaviour
 			if (!(UnityEngine.Vector3.Distance(myTransform.position, vHomePos) >= guardDistance))
 				uS.state = State.Idle;
 		}
-		else if (!(UnityEngine.Vector3.Distance(myTransform.position, vHomePos) <= ((bool) !cS.aggro ? guardDistance : uS.sensorDistance_max + guardDistance)))
+		else if (!(UnityEngine.Vector3.Distance(myTransform.position, vHomePos) <= (!cS.aggro ? guardDistance : uS.sensorDistance_max + guardDistance)))
 		{
 			if (cS.aggro)
 			{
@@ -447,7 +447,7 @@ public class BrainEnemy : UnityEngine.MonoBehaviour
 			yield return new UnityEngine.WaitForSeconds(huntPeriod);
 			if (!(behavior == Behavior.Turret) && uS.state == State.Home)
 				NodeCheck();
-			else if ((bool) Global.use.plr_bS.isActive)
+			else if (Global.use.plr_bS.isActive)
 				OffensiveCheck();
 		}
 		yield break;
@@ -455,12 +455,12 @@ public class BrainEnemy : UnityEngine.MonoBehaviour
 	public virtual void EventCheck(GameEventType _type)
 	{
 		if (cS.events.Length == 0) return;
-		cEvent[] b = cS.events;
-		int count = b.Length;
+		cEvent[] events = cS.events;
+		int count = events.Length;
 		int n = 0;
 		for (;n < count; ++n)
 		{
-			cEvent ev = b[n];
+			cEvent ev = events[n];
 			if (ev.type == _type)
 			{
 				Global.use.OnEvent(cS, ev.action);
@@ -596,15 +596,15 @@ public class BrainEnemy : UnityEngine.MonoBehaviour
 		}
 		if (!(beaconType == BeaconType.None))
 		{
-			UnityEngine.GameObject gameObject = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(Global.use.spriteZ, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
-			Common.tool.MeshCustom(gameObject.transform, new UnityEngine.Vector2(beaconParams.x * 0.125f, -beaconParams.y * 0.125f));
-			gameObject.transform.parent = myTransform;
-			gameObject.transform.localPosition = new UnityEngine.Vector3(0,
-				((bool) !craft ? cS.unitCenter
+			UnityEngine.GameObject beaconObject = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(Global.use.spriteZ, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
+			Common.tool.MeshCustom(beaconObject.transform, new UnityEngine.Vector2(beaconParams.x * 0.125f, -beaconParams.y * 0.125f));
+			beaconObject.transform.parent = myTransform;
+			beaconObject.transform.localPosition = new UnityEngine.Vector3(0,
+				(!craft ? cS.unitCenter
 				: 0),
 				0);
-			gameObject.transform.localScale = gameObject.transform.localScale * beaconParams.z;
-			StartCoroutine_Auto(Beacon(gameObject.transform));
+			beaconObject.transform.localScale = beaconObject.transform.localScale * beaconParams.z;
+			StartCoroutine_Auto(Beacon(beaconObject.transform));
 		}
 		if (craft)
 		{

@@ -47,7 +47,7 @@ public class BrainPlayer : MonoBehaviour {
 	private kb lastTargetScript;
 	private float targetLvlIndex;
 
-	private Transform tempTarget;
+	private Transform nearestTarget;
 	private bool bCorpsesInTargets;
 	private float distance_min;
 	private float distance_cur;
@@ -177,7 +177,7 @@ public class BrainPlayer : MonoBehaviour {
 	{
 		// Starting at twice the max sensor range lets any listed target become the nearest.
 		distance_min = uS.sensorDistance_max * 2;
-		tempTarget = null;
+		nearestTarget = null;
 		bCorpsesInTargets = true;
 		
 		GameObject o;
@@ -185,7 +185,7 @@ public class BrainPlayer : MonoBehaviour {
 		// changed.
 		while (bCorpsesInTargets) {
 			bCorpsesInTargets = false;
-			foreach (GameObject _key in Global.use.sensorTargets) { o = (GameObject) _key;
+			foreach (GameObject _key in Global.use.sensorTargets) { o = _key;
 				if (o) {
 					if (o.CompareTag("Corpse")) {
 						Global.use.sensorTargets.Remove(o);
@@ -203,15 +203,15 @@ public class BrainPlayer : MonoBehaviour {
 		if (Global.use.sensorTargets.Count == 0) SensorNullCheck();
 
 
-		foreach (GameObject _key in Global.use.sensorTargets) { o = (GameObject) _key;
+		foreach (GameObject _key in Global.use.sensorTargets) { o = _key;
 			distance_cur = Vector3.Distance(o.transform.position, myTransform.position);
 			if (distance_min > distance_cur) {
 				distance_min = distance_cur;
-				if (tempTarget != o.transform) tempTarget = o.transform;
+				if (nearestTarget != o.transform) nearestTarget = o.transform;
 			}
 		}
-		if (tempTarget && tempTarget != uS.myTarget) {
-			uS.myTarget = tempTarget;
+		if (nearestTarget && nearestTarget != uS.myTarget) {
+			uS.myTarget = nearestTarget;
 			cS.aggro = true;
 			lastTarget = uS.myTarget;
 			// Height of the collider centre in target space, times the target's y scale, so aim
@@ -289,7 +289,7 @@ public class BrainPlayer : MonoBehaviour {
 		Destroy(Global.use._arrow.gameObject);
 		PlayerPrefs.SetInt("pl_dead", 1);
 		Destroy(uS.myAnchor.gameObject, 0.2F);
-		Global.use.Explosion(myTransform, cS.unitScale, false, (float)0, 1);
+		Global.use.Explosion(myTransform, cS.unitScale, false, 0, 1);
 		yield return new WaitForSeconds(0.3F);
 		OnHideBars(true);
 		cS.AnimationNode.gameObject.SetActiveRecursively(false);
@@ -303,7 +303,7 @@ public class BrainPlayer : MonoBehaviour {
 		// Lead is the target's velocity times the projectile flight time (distance / charged start
 		// speed). With speed 4, state 1, coeff 0.5, distance 20, start_speed 10 and mod_charge 0,
 		// aim 4 units ahead. Returns zero when no transport script is set.
-		return (!trs_wS ? Vector3.zero : uS.myTarget.forward * tgt_uS.mySpeed_max * tgt_uS.myState * (float)prediction_coeff * Vector3.Distance(myTransform.position, uS.myTarget.position) / (trs_wS.start_speed + trs_wS.start_speed * Common.perks.mod_charge));
+		return (!trs_wS ? Vector3.zero : uS.myTarget.forward * tgt_uS.mySpeed_max * tgt_uS.myState * prediction_coeff * Vector3.Distance(myTransform.position, uS.myTarget.position) / (trs_wS.start_speed + trs_wS.start_speed * Common.perks.mod_charge));
 	}
 	
 	public virtual IEnumerator OnAim()
@@ -418,13 +418,13 @@ public class BrainPlayer : MonoBehaviour {
 		
 		Global.use.playerLevel = cS.level;
 		
-		Vector3 chk;
+		Vector3 startPos;
 		// A zero start vector counts as unset, so a saved start exactly at the origin falls back
 		// to the current position.
-		if (Global.use.vPlayerStartPos.magnitude != 0) chk = Global.use.vPlayerStartPos;
-		else chk = myTransform.position;
+		if (Global.use.vPlayerStartPos.magnitude != 0) startPos = Global.use.vPlayerStartPos;
+		else startPos = myTransform.position;
 		
-		uS.myAnchor = (Transform) Instantiate(Global.use.myAnchorPrefab, chk, myTransform.rotation);
+		uS.myAnchor = (Transform) Instantiate(Global.use.myAnchorPrefab, startPos, myTransform.rotation);
 		uS.myAnchor.parent = Global.use._anchors.transform;
 		if (!Global.use.debugDraw) uS.myAnchor.renderer.enabled = false;
 		
@@ -492,8 +492,7 @@ public class BrainPlayer : MonoBehaviour {
 		if (Common.tool.gameTimeScale != 0) {
 			Global.use.UiBarUpdate(myTransform, uiBarOffsetY, myCargoBarScript, cS.cargo_cur * 100 / cS.cargo_max, true);
 			Global.use.UiBarUpdate(myTransform, uiBarOffsetY, myXpBarScript, Global.use.experience_cur * 100 / Global.use.experience_max, true);
-			// The float casts keep the percentage from truncating.
-			Global.use.UiBarUpdate(myTransform, uiBarOffsetY, myHealthBarScript, (float) cS.health_cur * 100 / (float) cS.health_max, true);
+			Global.use.UiBarUpdate(myTransform, uiBarOffsetY, myHealthBarScript, cS.health_cur * 100 / cS.health_max, true);
 			// The rage bar shows 100% for any timer of 1 or more.
 			Global.use.UiBarUpdate(myTransform, uiBarOffsetY, myRageBarScript, Mathf.Min(Global.use.rage_timer, 1) * 100, true);
 			if (uS.myTarget && !uS.myTarget.CompareTag("Corpse") && targetScript) {

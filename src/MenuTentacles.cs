@@ -22,12 +22,12 @@ public class MenuTentacles : MonoBehaviour
         System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(myTransform);
         while (enumerator.MoveNext())
         {
-            object obj = enumerator.Current;
-            if (!(obj is Transform))
+            object child = enumerator.Current;
+            if (!(child is Transform))
             {
-                obj = RuntimeServices.Coerce(obj, typeof(Transform));
+                child = RuntimeServices.Coerce(child, typeof(Transform));
             }
-            Transform t = (Transform)obj;
+            Transform t = (Transform)child;
             Common.tesla.InitBolt(BoltStyle.Synapse, Vector3.zero, t.position);
             UnityRuntimeServices.Update(enumerator, t);
         }

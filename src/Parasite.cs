@@ -85,7 +85,7 @@ public class Parasite : MonoBehaviour
 		Common.sound.OnSound(45, 0.5f+0.05f*UnityEngine.Random.value, eyes.position);
 	}
 	
-	private Quaternion q = Quaternion.identity;
+	private Quaternion qTilt = Quaternion.identity;
 	
 	public IEnumerator Rotator(Transform _t, Quaternion _from, Quaternion _to, float _timer)
 	{
@@ -155,8 +155,8 @@ public class Parasite : MonoBehaviour
 			
 			// Without a target, or after KickBack, the parasite tilts relative to the camera: -50
 			// degrees when calm and -140 when attacking.
-			q = Quaternion.Euler(!onAttack ? -50 : -140, 0, 0);
-			qTarget = Common.@object._camera.rotation*q;
+			qTilt = Quaternion.Euler(!onAttack ? -50 : -140, 0, 0);
+			qTarget = Common.@object._camera.rotation*qTilt;
 		}
 
 		timerPhase = Quaternion.Angle(myTransform.rotation, qTarget);

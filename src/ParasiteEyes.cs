@@ -10,7 +10,7 @@ public class ParasiteEyes : MonoBehaviour
 	Transform myTransform;
 	
 	float rotationSpeed = 20;
-	float rotationPreiod;
+	float rotationAngle;
 	
 	float eyesSpread = 10;
 	
@@ -126,12 +126,12 @@ public class ParasiteEyes : MonoBehaviour
 			myTransform.LookAt(vCur);
 		}
 		
-		rotationPreiod += (Time.deltaTime*rotationSpeed);
-		if(rotationPreiod > 360) rotationPreiod -= 360;
+		rotationAngle += (Time.deltaTime*rotationSpeed);
+		if(rotationAngle > 360) rotationAngle -= 360;
 		
 		// The z angle is written after LookAt, so the spin replaces the roll that LookAt set.
 		Vector3 angles = myTransform.eulerAngles;
-		angles.z = rotationPreiod;
+		angles.z = rotationAngle;
 		myTransform.eulerAngles = angles;
 	}
 	

@@ -127,278 +127,278 @@ public void InitBolt(BoltStyle _style, Vector3 _from, Vector3 _to) {
 public void InitBolt(BoltStyle _style, Vector3 _from, Vector3 _to, float _scale, Transform _parent) {
     // Only the first inactive bolt in the pool is used. When all are active the request is dropped
     // without notice.
-    foreach (var uaa in bolts) if (!uaa.bActive) {
-        uaa.selfRebuild = false;
-        uaa.selfRebuildTime = 0;
-        uaa.bActive = true;
-        uaa.builded = false;
-        uaa.from = _from;
-        uaa.to = _to;
-        uaa.dotFactor = 0;
+    foreach (var bolt in bolts) if (!bolt.bActive) {
+        bolt.selfRebuild = false;
+        bolt.selfRebuildTime = 0;
+        bolt.bActive = true;
+        bolt.builded = false;
+        bolt.from = _from;
+        bolt.to = _to;
+        bolt.dotFactor = 0;
         if (_style == BoltStyle.Synapse) {
-            uaa.selfRebuild = true;
-            uaa.selfRebuildTime = GetRandomTime();
-            uaa.endsColorIndex = 0;
-            uaa.colorStart = Color.black;
-            uaa.colorEnd = new Color(0.024f, 0.129f, 0.239f);
-            uaa.material = materialSynapse;
-            uaa.textureScale = 0.1f;
-            uaa.step = 3;
-            uaa.style = WidthType.Synapse;
-            uaa.curvature = 0.3f;
-            uaa.thickness = 5;
-            uaa.lifetime = 0;
-            uaa.pitch = 0;
-            uaa.trail = false;
-            uaa.p = null;
+            bolt.selfRebuild = true;
+            bolt.selfRebuildTime = GetRandomTime();
+            bolt.endsColorIndex = 0;
+            bolt.colorStart = Color.black;
+            bolt.colorEnd = new Color(0.024f, 0.129f, 0.239f);
+            bolt.material = materialSynapse;
+            bolt.textureScale = 0.1f;
+            bolt.step = 3;
+            bolt.style = WidthType.Synapse;
+            bolt.curvature = 0.3f;
+            bolt.thickness = 5;
+            bolt.lifetime = 0;
+            bolt.pitch = 0;
+            bolt.trail = false;
+            bolt.p = null;
         }
         else if(_style == BoltStyle.Lightning){
-            uaa.endsColorIndex = 1;
-            uaa.colorStart = new Color (0.808f, 0.939f, 1);
-            uaa.colorEnd = new Color (0, 0.353f, 0.847f);
-            uaa.material = materialBolt;
-            uaa.textureScale = 0.07f;
-            uaa.step = 0.5f;
-            uaa.style = WidthType.Constant;
-            uaa.curvature = 0.04f;
-            uaa.thickness = 0.6f;
-            uaa.lifetime = 0.4f;
-            uaa.pitch = 1.2f; //for sounds
-            uaa.trail = false;
-            uaa.p = null;
+            bolt.endsColorIndex = 1;
+            bolt.colorStart = new Color (0.808f, 0.939f, 1);
+            bolt.colorEnd = new Color (0, 0.353f, 0.847f);
+            bolt.material = materialBolt;
+            bolt.textureScale = 0.07f;
+            bolt.step = 0.5f;
+            bolt.style = WidthType.Constant;
+            bolt.curvature = 0.04f;
+            bolt.thickness = 0.6f;
+            bolt.lifetime = 0.4f;
+            bolt.pitch = 1.2f; //for sounds
+            bolt.trail = false;
+            bolt.p = null;
         }else if(_style== BoltStyle.Spark){
-            uaa.endsColorIndex = 1;
-            uaa.colorStart = new Color (0.784f, 0.847f, 0.988f);
-            uaa.colorEnd = new Color (0, 0.119f, 0.388f);
-            uaa.material = materialBolt;
-            uaa.textureScale = 0.06f;
-            uaa.step = 0.5f;
-            uaa.style = WidthType.Lance;
-            uaa.curvature = 0.03f;
-            uaa.thickness = 1;
-            uaa.lifetime = 0.4f;
-            uaa.pitch = 1.4f;
-            uaa.trail = false;
-            uaa.p = null;
+            bolt.endsColorIndex = 1;
+            bolt.colorStart = new Color (0.784f, 0.847f, 0.988f);
+            bolt.colorEnd = new Color (0, 0.119f, 0.388f);
+            bolt.material = materialBolt;
+            bolt.textureScale = 0.06f;
+            bolt.step = 0.5f;
+            bolt.style = WidthType.Lance;
+            bolt.curvature = 0.03f;
+            bolt.thickness = 1;
+            bolt.lifetime = 0.4f;
+            bolt.pitch = 1.4f;
+            bolt.trail = false;
+            bolt.p = null;
         }else if(_style == BoltStyle.RedLaser){
-            uaa.endsColorIndex = 0;
-            uaa.colorStart = new Color (1, 0.145f, 0);
-            uaa.colorEnd = new Color (1, 0.145f, 0);
-            uaa.material = materialTrail;
-            uaa.textureScale = 0.06f;
-            uaa.step = 1;
-            uaa.style = WidthType.Lance;
-            uaa.curvature = 0;
-            uaa.thickness = 0.4f*_scale;
-            uaa.lifetime = 0.4f;
-            uaa.pitch = 0; //for sounds
-            uaa.trail = false;
-            uaa.p = null;
+            bolt.endsColorIndex = 0;
+            bolt.colorStart = new Color (1, 0.145f, 0);
+            bolt.colorEnd = new Color (1, 0.145f, 0);
+            bolt.material = materialTrail;
+            bolt.textureScale = 0.06f;
+            bolt.step = 1;
+            bolt.style = WidthType.Lance;
+            bolt.curvature = 0;
+            bolt.thickness = 0.4f*_scale;
+            bolt.lifetime = 0.4f;
+            bolt.pitch = 0; //for sounds
+            bolt.trail = false;
+            bolt.p = null;
         }else if(_style == BoltStyle.WhiteLaser){
-            uaa.endsColorIndex = 1;
-            uaa.colorStart = new Color (0, 0, 0);
-            uaa.colorEnd = new Color (0.7f, 0.7f, 0.7f);
-            uaa.material = materialTrail;
-            uaa.textureScale = 0.12f;
-            uaa.step = 0.33f;
-            uaa.style = WidthType.Lance;
-            uaa.curvature = 0;
-            uaa.thickness = 0.3f*_scale;
-            uaa.lifetime = 0.33f;
-            uaa.pitch = 0; //for sounds
-            uaa.trail = false;
-            uaa.p = null;
+            bolt.endsColorIndex = 1;
+            bolt.colorStart = new Color (0, 0, 0);
+            bolt.colorEnd = new Color (0.7f, 0.7f, 0.7f);
+            bolt.material = materialTrail;
+            bolt.textureScale = 0.12f;
+            bolt.step = 0.33f;
+            bolt.style = WidthType.Lance;
+            bolt.curvature = 0;
+            bolt.thickness = 0.3f*_scale;
+            bolt.lifetime = 0.33f;
+            bolt.pitch = 0; //for sounds
+            bolt.trail = false;
+            bolt.p = null;
         }else if (_style == BoltStyle.BluePlasma){
-            uaa.endsColorIndex = 1;
+            bolt.endsColorIndex = 1;
             // Trail styles set prediction and trailSegments but never reset textureScale or
             // dotFactor here. FillTrail sets the texture scale, and dotFactor was set to 0 above.
-            uaa.prediction = true;
-            uaa.colorStart = new Color (0, 0.132f, 0.561f);
-            uaa.colorEnd = Color.black;
-            uaa.material = materialTrail;
-            uaa.step = 0.3f;
-            uaa.style = WidthType.Lance;
-            uaa.curvature = 0;
-            uaa.thickness = 0.1f*_scale;
-            uaa.lifetime = 0.4f;
-            uaa.pitch = 0; //for sounds
-            uaa.trailSegments = 4;
-            uaa.p = _parent;
-            FillTrail(uaa);
+            bolt.prediction = true;
+            bolt.colorStart = new Color (0, 0.132f, 0.561f);
+            bolt.colorEnd = Color.black;
+            bolt.material = materialTrail;
+            bolt.step = 0.3f;
+            bolt.style = WidthType.Lance;
+            bolt.curvature = 0;
+            bolt.thickness = 0.1f*_scale;
+            bolt.lifetime = 0.4f;
+            bolt.pitch = 0; //for sounds
+            bolt.trailSegments = 4;
+            bolt.p = _parent;
+            FillTrail(bolt);
         }else if (_style == BoltStyle.RedPlasma){
-            uaa.endsColorIndex = 1;
-            uaa.prediction = true;
-            uaa.colorStart = new Color (522/1000f,0,35/1000f);
-            uaa.colorEnd = Color.black;
-            uaa.material = materialTrail;
-            uaa.step = 0.3f;
-            uaa.style = WidthType.Lance;
-            uaa.curvature = 0;
-            uaa.thickness = 0.1f*_scale;
-            uaa.lifetime = 0.4f;
-            uaa.pitch = 0; //for sounds
-            uaa.trailSegments = 6;
-            uaa.p = _parent;
-            FillTrail(uaa);
+            bolt.endsColorIndex = 1;
+            bolt.prediction = true;
+            bolt.colorStart = new Color (522/1000f,0,35/1000f);
+            bolt.colorEnd = Color.black;
+            bolt.material = materialTrail;
+            bolt.step = 0.3f;
+            bolt.style = WidthType.Lance;
+            bolt.curvature = 0;
+            bolt.thickness = 0.1f*_scale;
+            bolt.lifetime = 0.4f;
+            bolt.pitch = 0; //for sounds
+            bolt.trailSegments = 6;
+            bolt.p = _parent;
+            FillTrail(bolt);
         }else if (_style == BoltStyle.Trail){
-            uaa.endsColorIndex = 1;
-            uaa.prediction = true;
-            uaa.colorStart = new Color (0.1f,0.1f,0.1f);
-            uaa.colorEnd = Color.black;
-            uaa.material = materialTrail;
-            uaa.step = 0.2f;
-            uaa.style = WidthType.Constant;
-            uaa.curvature = 0;
-            uaa.thickness = 0.1f*_scale;
-            uaa.lifetime = 0.4f;
-            uaa.pitch = 0; //for sounds
-            uaa.trailSegments = 6;
-            uaa.p = _parent;
-            FillTrail(uaa);
+            bolt.endsColorIndex = 1;
+            bolt.prediction = true;
+            bolt.colorStart = new Color (0.1f,0.1f,0.1f);
+            bolt.colorEnd = Color.black;
+            bolt.material = materialTrail;
+            bolt.step = 0.2f;
+            bolt.style = WidthType.Constant;
+            bolt.curvature = 0;
+            bolt.thickness = 0.1f*_scale;
+            bolt.lifetime = 0.4f;
+            bolt.pitch = 0; //for sounds
+            bolt.trailSegments = 6;
+            bolt.p = _parent;
+            FillTrail(bolt);
         }else if (_style == BoltStyle.LongTail){
-            uaa.endsColorIndex = 1;
-            uaa.prediction = true;
-            uaa.colorStart = new Color (455/1000f,0,431/1000f);
-            uaa.colorEnd = Color.black;
-            uaa.material = materialTrail;
-            uaa.step = 0.2f;
-            uaa.style = WidthType.Constant;
-            uaa.curvature = 0;
-            uaa.thickness = 0.22f*_scale;
-            uaa.lifetime = 0.4f;
-            uaa.pitch = 0; //for sounds
-            uaa.trailSegments = 12;
-            uaa.p = _parent;
-            FillTrail(uaa);
+            bolt.endsColorIndex = 1;
+            bolt.prediction = true;
+            bolt.colorStart = new Color (455/1000f,0,431/1000f);
+            bolt.colorEnd = Color.black;
+            bolt.material = materialTrail;
+            bolt.step = 0.2f;
+            bolt.style = WidthType.Constant;
+            bolt.curvature = 0;
+            bolt.thickness = 0.22f*_scale;
+            bolt.lifetime = 0.4f;
+            bolt.pitch = 0; //for sounds
+            bolt.trailSegments = 12;
+            bolt.p = _parent;
+            FillTrail(bolt);
         }else if (_style == BoltStyle.BlueTail){
-            uaa.endsColorIndex = 1;
-            uaa.prediction = true;
-            uaa.colorStart = new Color (0, 0.164f,0.471f);
-            uaa.colorEnd = Color.black;
-            uaa.material = materialTrail;
-            uaa.step = 0.2f;
-            uaa.style = WidthType.Constant;
-            uaa.curvature = 0;
-            uaa.thickness = 0.14f*_scale;
-            uaa.lifetime = 0.4f;
-            uaa.pitch = 0; //for sounds
-            uaa.trailSegments = 12;
-            uaa.p = _parent;
-            FillTrail(uaa);
+            bolt.endsColorIndex = 1;
+            bolt.prediction = true;
+            bolt.colorStart = new Color (0, 0.164f,0.471f);
+            bolt.colorEnd = Color.black;
+            bolt.material = materialTrail;
+            bolt.step = 0.2f;
+            bolt.style = WidthType.Constant;
+            bolt.curvature = 0;
+            bolt.thickness = 0.14f*_scale;
+            bolt.lifetime = 0.4f;
+            bolt.pitch = 0; //for sounds
+            bolt.trailSegments = 12;
+            bolt.p = _parent;
+            FillTrail(bolt);
         }else if (_style == BoltStyle.Trail2){
-            uaa.endsColorIndex = 1;
-            uaa.prediction = true;
-            uaa.colorStart = new Color (0.14f, 0.08f, 0.08f);
-            uaa.colorEnd = Color.black;
-            uaa.material = materialTrail;
-            uaa.step = 0.3f;
-            uaa.style = WidthType.Constant;
-            uaa.curvature = 0;
-            uaa.thickness = 0.1f*_scale;
-            uaa.lifetime = 0.4f;
-            uaa.pitch = 0; //for sounds
-            uaa.trailSegments = 10;
-            uaa.p = _parent;
-            FillTrail(uaa);
+            bolt.endsColorIndex = 1;
+            bolt.prediction = true;
+            bolt.colorStart = new Color (0.14f, 0.08f, 0.08f);
+            bolt.colorEnd = Color.black;
+            bolt.material = materialTrail;
+            bolt.step = 0.3f;
+            bolt.style = WidthType.Constant;
+            bolt.curvature = 0;
+            bolt.thickness = 0.1f*_scale;
+            bolt.lifetime = 0.4f;
+            bolt.pitch = 0; //for sounds
+            bolt.trailSegments = 10;
+            bolt.p = _parent;
+            FillTrail(bolt);
         }else if (_style == BoltStyle.Tentacle){
             // A negative index fades the ends to transparent white instead of transparent black.
             // Zero leaves the end colours as they are.
-            uaa.endsColorIndex = -1;
-            uaa.prediction = true;
-            uaa.colorStart = Color.white;
-            uaa.colorEnd = Color.white;
-            uaa.material = materialTentacle;
-            uaa.step = 0.22f;
-            uaa.style = WidthType.Lance;
-            uaa.curvature = 0;
-            uaa.thickness = 0.1f*_scale;
-            uaa.lifetime = 0.4f;
-            uaa.pitch = 0; //for sounds
-            uaa.trailSegments = 16;
-            uaa.p = _parent;
-            FillTrail(uaa);
+            bolt.endsColorIndex = -1;
+            bolt.prediction = true;
+            bolt.colorStart = Color.white;
+            bolt.colorEnd = Color.white;
+            bolt.material = materialTentacle;
+            bolt.step = 0.22f;
+            bolt.style = WidthType.Lance;
+            bolt.curvature = 0;
+            bolt.thickness = 0.1f*_scale;
+            bolt.lifetime = 0.4f;
+            bolt.pitch = 0; //for sounds
+            bolt.trailSegments = 16;
+            bolt.p = _parent;
+            FillTrail(bolt);
         }
         else if(_style == BoltStyle.RedLightning){
-            uaa.endsColorIndex = 1;
-            uaa.colorStart = new Color (1f, 0.541f,0.235f);
-            uaa.colorEnd = new Color (0.992f, 0,0);
-            uaa.material = materialBolt;
-            uaa.textureScale = 0.07f;
-            uaa.step = 0.5f;
-            uaa.style = WidthType.Constant;
-            uaa.curvature = 0.04f;
-            uaa.thickness = 0.6f;
-            uaa.lifetime = 0.75f;
-            uaa.pitch = 1.2f; //for sounds
-            uaa.trail = false;
-            uaa.p = null;
+            bolt.endsColorIndex = 1;
+            bolt.colorStart = new Color (1f, 0.541f,0.235f);
+            bolt.colorEnd = new Color (0.992f, 0,0);
+            bolt.material = materialBolt;
+            bolt.textureScale = 0.07f;
+            bolt.step = 0.5f;
+            bolt.style = WidthType.Constant;
+            bolt.curvature = 0.04f;
+            bolt.thickness = 0.6f;
+            bolt.lifetime = 0.75f;
+            bolt.pitch = 1.2f; //for sounds
+            bolt.trail = false;
+            bolt.p = null;
         }
         else if (_style == BoltStyle.BigLightning){
-            uaa.endsColorIndex = 1;
-            uaa.colorStart = new Color (1f, 0.213f,0.213f);
-            uaa.colorEnd = new Color (1f, 0.758f,0.339f);
-            uaa.material = materialBolt;
-            uaa.textureScale = 0.03f;
-            uaa.step = 1f;
-            uaa.style = WidthType.Constant;
-            uaa.curvature = 0.1f;
-            uaa.thickness = 2.5f;
-            uaa.lifetime = 1f;
-            uaa.pitch = 0.8f; //for sounds
-            uaa.trail = false;
-            uaa.p = null;
+            bolt.endsColorIndex = 1;
+            bolt.colorStart = new Color (1f, 0.213f,0.213f);
+            bolt.colorEnd = new Color (1f, 0.758f,0.339f);
+            bolt.material = materialBolt;
+            bolt.textureScale = 0.03f;
+            bolt.step = 1f;
+            bolt.style = WidthType.Constant;
+            bolt.curvature = 0.1f;
+            bolt.thickness = 2.5f;
+            bolt.lifetime = 1f;
+            bolt.pitch = 0.8f; //for sounds
+            bolt.trail = false;
+            bolt.p = null;
             // A negative dotFactor still allows strands whose direction points up to about 120
             // degrees away from the listener direction. The default of 0 allows up to 90 degrees.
-            uaa.dotFactor = -0.5f;
+            bolt.dotFactor = -0.5f;
         }else if (_style == BoltStyle.BabeTail){
-            uaa.endsColorIndex = 1;
-            uaa.prediction = true;
-            uaa.colorStart = new Color (0.29f, 0f,0.267f);
-            uaa.colorEnd = Color.black;
-            uaa.material = materialTrail;
-            uaa.step = 0.2f;
-            uaa.style = WidthType.Constant;
-            uaa.curvature = 0.2f;
-            uaa.thickness = 0.1f*_scale;
-            uaa.lifetime = 0.3f;
-            uaa.pitch = 0; //for sounds
-            uaa.trailSegments = 16;
-            uaa.p = _parent;
-            FillTrail(uaa);
+            bolt.endsColorIndex = 1;
+            bolt.prediction = true;
+            bolt.colorStart = new Color (0.29f, 0f,0.267f);
+            bolt.colorEnd = Color.black;
+            bolt.material = materialTrail;
+            bolt.step = 0.2f;
+            bolt.style = WidthType.Constant;
+            bolt.curvature = 0.2f;
+            bolt.thickness = 0.1f*_scale;
+            bolt.lifetime = 0.3f;
+            bolt.pitch = 0; //for sounds
+            bolt.trailSegments = 16;
+            bolt.p = _parent;
+            FillTrail(bolt);
         }else if (_style == BoltStyle.BabeShot){
-            uaa.endsColorIndex = 1;
-            uaa.colorStart = new Color (0.981f, 0.714f,1f);
-            uaa.colorEnd = new Color (1f, 0.271f,0.957f);
-            uaa.material = materialTrail;
-            uaa.textureScale = 0.01f;
-            uaa.step = 3f;
-            uaa.style = WidthType.Beam;
-            uaa.curvature = 0;
-            uaa.thickness = 2.5f;
-            uaa.lifetime = 1.4f;
-            uaa.pitch = 0;
-            uaa.trail = false;
-            uaa.p = null;
-            uaa.dotFactor = -0.3f;
+            bolt.endsColorIndex = 1;
+            bolt.colorStart = new Color (0.981f, 0.714f,1f);
+            bolt.colorEnd = new Color (1f, 0.271f,0.957f);
+            bolt.material = materialTrail;
+            bolt.textureScale = 0.01f;
+            bolt.step = 3f;
+            bolt.style = WidthType.Beam;
+            bolt.curvature = 0;
+            bolt.thickness = 2.5f;
+            bolt.lifetime = 1.4f;
+            bolt.pitch = 0;
+            bolt.trail = false;
+            bolt.p = null;
+            bolt.dotFactor = -0.3f;
         }else if (_style == BoltStyle.Hornet){
-            uaa.endsColorIndex = 1;
-            uaa.prediction = true;
-            uaa.colorStart = new Color (0.22f, 0.150f,0);
-            uaa.colorEnd = new Color (0, 0, 0);
-            uaa.material = materialTrail;
-            uaa.step = 0.3f;
-            uaa.style = WidthType.Constant;
-            uaa.curvature = 0;
-            uaa.thickness = 0.1f*_scale;
-            uaa.lifetime = 0.33f;
-            uaa.pitch = 0.5f; //for sounds
-            uaa.trailSegments = 11;
-            uaa.p = _parent;
-            FillTrail(uaa);
+            bolt.endsColorIndex = 1;
+            bolt.prediction = true;
+            bolt.colorStart = new Color (0.22f, 0.150f,0);
+            bolt.colorEnd = new Color (0, 0, 0);
+            bolt.material = materialTrail;
+            bolt.step = 0.3f;
+            bolt.style = WidthType.Constant;
+            bolt.curvature = 0;
+            bolt.thickness = 0.1f*_scale;
+            bolt.lifetime = 0.33f;
+            bolt.pitch = 0.5f; //for sounds
+            bolt.trailSegments = 11;
+            bolt.p = _parent;
+            FillTrail(bolt);
         }else{
             break;
         }
-        InitNodes(uaa);
+        InitNodes(bolt);
         break;
     }
 }
@@ -434,7 +434,7 @@ public IEnumerator RebuildNode(cBolt _bolt) {
     // nodes and the last goal lands on to.
     int count = (int)Mathf.Clamp(1 + Vector3.Distance(_bolt.from, _bolt.to)/_bolt.step, 2, count_max);
     if(count<2) yield break;
-    Vector3[] vGoalNodesPos = new Vector3[(int)count];
+    Vector3[] vGoalNodesPos = new Vector3[count];
     float segment_center = count/2;
     Vector3 vSegmentOffset = (_bolt.to - _bolt.from)/(count-1);
     Vector3 vSegmentSpread = Vector3.zero;
@@ -647,7 +647,7 @@ public IEnumerator UpdateTrail(cBolt _bolt) {
 
 public void DisableAllBolts() {
     // This only clears the flags. Renderers that are already visible are not hidden here.
-    foreach (var uaa in bolts) uaa.bActive = false;
+    foreach (var bolt in bolts) bolt.bActive = false;
 }
 
 
@@ -669,14 +669,14 @@ public IEnumerator MeshColorFade(Transform _t, Color _c, float _start, float _en
 
 
 public void Update() {
-    foreach (var uaa in bolts) if(uaa.bActive) {
+    foreach (var bolt in bolts) if(bolt.bActive) {
         // A new UpdateTrail coroutine is started every frame for each built trail.
-        if(uaa.trail && uaa.builded) StartCoroutine(UpdateTrail(uaa));
-        if(uaa.selfRebuild) {
-            uaa.selfRebuildTime-=Common.tool.gameTimeScale*Time.deltaTime;
-            if(uaa.selfRebuildTime<0){
-                uaa.selfRebuild = false;
-                StartCoroutine(RebuildNode(uaa));
+        if(bolt.trail && bolt.builded) StartCoroutine(UpdateTrail(bolt));
+        if(bolt.selfRebuild) {
+            bolt.selfRebuildTime-=Common.tool.gameTimeScale*Time.deltaTime;
+            if(bolt.selfRebuildTime<0){
+                bolt.selfRebuild = false;
+                StartCoroutine(RebuildNode(bolt));
             }
         }
     }

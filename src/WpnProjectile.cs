@@ -45,14 +45,14 @@ public class WpnProjectile : MonoBehaviour
 		
 		
 		
-		GameObject temp;		
+		GameObject muzzleFx;		
 		if (fxPrefab) 
 		{
-			temp = (GameObject)Instantiate(fxPrefab, myTransform.position - myTransform.forward*fxOffsetZ, Common.@object._camera.rotation);
-			Common.tool.MeshCustom(temp.transform, Color.white, new Vector2(vFxOffset.x/8, -vFxOffset.y/8));
-			Common.tool.StartCoroutine_Auto(Common.tool.MeshFlashAndKill(temp.transform, Color.white, 0, 0.4f, 0));
+			muzzleFx = (GameObject)Instantiate(fxPrefab, myTransform.position - myTransform.forward*fxOffsetZ, Common.@object._camera.rotation);
+			Common.tool.MeshCustom(muzzleFx.transform, Color.white, new Vector2(vFxOffset.x/8, -vFxOffset.y/8));
+			Common.tool.StartCoroutine_Auto(Common.tool.MeshFlashAndKill(muzzleFx.transform, Color.white, 0, 0.4f, 0));
 			// Parenting keeps the muzzle flash on the moving gun.
-			temp.transform.parent = uS.cS.locatorGun;			
+			muzzleFx.transform.parent = uS.cS.locatorGun;			
 			
 			fxHit = (GameObject)Instantiate(fxPrefab, uS.vTargetPos, Common.@object._camera.rotation);
 			Common.tool.MeshCustom(fxHit.transform, Color.white, new Vector2(vFxOffset.x/8, -vFxOffset.y/8));

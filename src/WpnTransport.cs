@@ -81,8 +81,8 @@ public class WpnTransport : MonoBehaviour
         l = other.gameObject.layer;
         if ((l == 9 || l == 13) || l == 14)
         {
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(uS.detonatorPrefab, myTransform.position, Quaternion.LookRotation(Common.@object._camera.position));
-            WpnDetonator wpnDetonator = (WpnDetonator)gameObject.GetComponent(typeof(WpnDetonator));
+            GameObject detonator = (GameObject)UnityEngine.Object.Instantiate(uS.detonatorPrefab, myTransform.position, Quaternion.LookRotation(Common.@object._camera.position));
+            WpnDetonator wpnDetonator = (WpnDetonator)detonator.GetComponent(typeof(WpnDetonator));
             wpnDetonator.playerWeapon = playerWeapon;
             wpnDetonator.myTarget = other.transform;
             wpnDetonator.SetDamage(uS.cS.level, uS.damageMultiplier, freezeMod);
@@ -158,18 +158,18 @@ public class WpnTransport : MonoBehaviour
         }
         else if (fxPrefab && !noShotFx)
         {
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(fxPrefab, uS.cS.locatorGun.position + (uS.cS.locatorGun.forward * uS.cS.fireOffset), Common.@object._camera.rotation);
-            gameObject.transform.parent = uS.cS.locatorGun;
-            Common.tool.MeshCustom(gameObject.transform, new Vector2(vFxOffset.x * 0.125f, (-vFxOffset.y) * 0.125f));
-            Common.tool.StartCoroutine_Auto(Common.tool.MeshFlashAndKill(gameObject.transform, Color.white, vFlashParams.x, vFlashParams.z, vFlashParams.y));
+            GameObject muzzleFx = (GameObject)UnityEngine.Object.Instantiate(fxPrefab, uS.cS.locatorGun.position + (uS.cS.locatorGun.forward * uS.cS.fireOffset), Common.@object._camera.rotation);
+            muzzleFx.transform.parent = uS.cS.locatorGun;
+            Common.tool.MeshCustom(muzzleFx.transform, new Vector2(vFxOffset.x * 0.125f, (-vFxOffset.y) * 0.125f));
+            Common.tool.StartCoroutine_Auto(Common.tool.MeshFlashAndKill(muzzleFx.transform, Color.white, vFlashParams.x, vFlashParams.z, vFlashParams.y));
         }
         StartCoroutine_Auto(LifeTime());
     }
 
     public virtual void Detonate(Transform _target)
     {
-        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(uS.detonatorPrefab, myTransform.position, Quaternion.LookRotation(Common.@object._camera.position));
-        WpnDetonator wpnDetonator = (WpnDetonator)gameObject.GetComponent(typeof(WpnDetonator));
+        GameObject detonator = (GameObject)UnityEngine.Object.Instantiate(uS.detonatorPrefab, myTransform.position, Quaternion.LookRotation(Common.@object._camera.position));
+        WpnDetonator wpnDetonator = (WpnDetonator)detonator.GetComponent(typeof(WpnDetonator));
         wpnDetonator.playerWeapon = playerWeapon;
         if ((bool)_target)
         {

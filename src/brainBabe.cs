@@ -47,7 +47,7 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 
 	private bool onTransition;
 
-	private UnityEngine.Vector2 v2;
+	private UnityEngine.Vector2 vCircle;
 
 	private float angle;
 
@@ -78,10 +78,10 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 
 	public virtual void OnTriggerStay (UnityEngine.Collider result)
 	{
-		if (((UnityEngine.Component)result).gameObject.layer == 13 || ((UnityEngine.Component)result).gameObject.layer == 14
-		    || ((UnityEngine.Component)result).gameObject.layer == 9)
-		    if ((bool)(UnityEngine.Object)uS.myAnchor)
-		        uS.vDirection_evade = (myTransform.position - ((UnityEngine.Component)result).transform.position).normalized;
+		if (result.gameObject.layer == 13 || result.gameObject.layer == 14
+		    || result.gameObject.layer == 9)
+		    if ((bool)uS.myAnchor)
+		        uS.vDirection_evade = (myTransform.position - result.transform.position).normalized;
 		return;
 	}
 
@@ -147,14 +147,14 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 	public virtual System.Collections.IEnumerator OnAim ()
 	{
 		for (;;) {
-			if ((bool)(UnityEngine.Object)uS.myTarget) {
+			if ((bool)uS.myTarget) {
 				// Aims two units above the target's origin along its up axis. With no target it
 				// aims 5 units ahead and tracks at half speed. The target is refreshed every 0.1
 				// s.
 				uS.vTargetPos = uS.myTarget.position + uS.myTarget.up * 2;
 				uS.tracking_cur = uS.trackingSpeed;
 			} else {
-				uS.vTargetPos = myTransform.forward * (float)5 + myTransform.position;
+				uS.vTargetPos = myTransform.forward * 5 + myTransform.position;
 				uS.tracking_cur = uS.trackingSpeed * 0.5f;
 			}
 			yield return new UnityEngine.WaitForSeconds (0.1f);
@@ -163,10 +163,10 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 
 	public virtual void Awake ()
 	{
-		myTransform = ((UnityEngine.Component)this).transform;
+		myTransform = transform;
 		charging_cur = 0;
-		uS = (UnitInit) ((UnityEngine.Component)this).GetComponent (typeof(UnitInit));
-		cS = (kb) ((UnityEngine.Component)this).GetComponent (typeof(kb));
+		uS = (UnitInit) GetComponent (typeof(UnitInit));
+		cS = (kb) GetComponent (typeof(kb));
 		vOffset_prev = vOffset;
 	}
 
@@ -182,7 +182,7 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 		OnLevelUp ();
 		uS.StartCoroutine_Auto (uS.StartInit ());
 		StartCoroutine_Auto (OnAim ());
-		if ((bool)(UnityEngine.Object)myBarPrefab) {
+		if ((bool)myBarPrefab) {
 			UnityEngine.GameObject instance = UnityEngine.Object.Instantiate (myBarPrefab, myTransform.position, myTransform.rotation)
 			                                  as UnityEngine.GameObject;
 			myBarScript = (UiBar)instance.GetComponent (typeof(UiBar));
@@ -194,12 +194,12 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 		uS.myHeight_goal = uS.myHeight_default;
 		uS.myNode = UnityEngine.Object.Instantiate (Global.use.nodePrefab.transform, myTransform.position, myTransform.rotation)
 		            as UnityEngine.Transform;
-		uS.myNode.parent = ((UnityEngine.Component)Global.use._markers).transform;
+		uS.myNode.parent = Global.use._markers.transform;
 		uS.myMarker = uS.myNode;
 		uS.myAnchor = UnityEngine.Object.Instantiate (Global.use.myAnchorPrefab, myTransform.position, myTransform.rotation) as UnityEngine.Transform;
-		uS.myAnchor.parent = ((UnityEngine.Component)Global.use._anchors).transform;
+		uS.myAnchor.parent = Global.use._anchors.transform;
 		if (!Global.use.debugDraw)
-		    ((UnityEngine.Component)uS.myAnchor).renderer.enabled = false;
+		    uS.myAnchor.renderer.enabled = false;
 		uS.vDirection_evade = UnityEngine.Vector3.zero;
 		uS.stayOnSurface = false;
 		if (trailStyle != BoltStyle.None)
@@ -227,8 +227,8 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 		// state twice while the clip is still waiting.
 		if (cS.cargo_cur >= cS.cargo_max && uS.state == State.Panic && !onTransition) {
 			onTransition = true;
-			((UnityEngine.Component)cS.animS).animation.CrossFade ("up");
-			yield return new UnityEngine.WaitForSeconds (((UnityEngine.Component)cS.animS).animation ["up"].clip.length);
+			cS.animS.animation.CrossFade ("up");
+			yield return new UnityEngine.WaitForSeconds (cS.animS.animation ["up"].clip.length);
 			uS.state = State.Home;
 			cS.animS.animSpeedCoeff = 0.33f;
 			onTransition = false;
@@ -237,10 +237,10 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 
 	public virtual UnityEngine.Vector3 GetRandomDirection (float _length)
 	{
-		angle = UnityEngine.Random.value * 3.1415927f * 2;
-		v2.x = UnityEngine.Mathf.Cos (angle);
-		v2.y = UnityEngine.Mathf.Sin (angle);
-		return new UnityEngine.Vector3 (v2.x, (float)0, v2.y) * _length;
+		angle = UnityEngine.Random.value * UnityEngine.Mathf.PI * 2;
+		vCircle.x = UnityEngine.Mathf.Cos (angle);
+		vCircle.y = UnityEngine.Mathf.Sin (angle);
+		return new UnityEngine.Vector3 (vCircle.x, 0, vCircle.y) * _length;
 	}
 
 	public virtual System.Collections.IEnumerator BeaconCreate ()
@@ -249,11 +249,11 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 		         as UnityEngine.GameObject;
 		UnityEngine.Transform beacon = tempGO.transform;
 		Common.tool.MeshCustom (beacon, UnityEngine.Color.black, new UnityEngine.Vector2 (0.625f, -0.875f));
-		Common.tool.StartCoroutine_Auto (Common.tool.MeshColorFade (beacon, UnityEngine.Color.white, (float)0, 1f, 2f));
+		Common.tool.StartCoroutine_Auto (Common.tool.MeshColorFade (beacon, UnityEngine.Color.white, 0f, 1f, 2f));
 		beacon.parent = myTransform;
-		beacon.localPosition = new UnityEngine.Vector3 ((float)0, cS.unitCenter, (float)0);
+		beacon.localPosition = new UnityEngine.Vector3 (0, cS.unitCenter, 0);
 		beacon.localScale = beacon.localScale * 3f;
-		while ((bool)(UnityEngine.Object)myTransform) {
+		while ((bool)myTransform) {
 			beacon.rotation = Common.@object._camera.rotation;
 			yield return null;
 		}
@@ -278,12 +278,12 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 	public virtual void Shot ()
 	{
 		if (uS.state == State.Attack) {
-			((UnityEngine.Component)cS.animS).animation.CrossFade ("shot");
+			cS.animS.animation.CrossFade ("shot");
 			Common.tesla.InitBolt (BoltStyle.BabeShot, uS.myGun.position - uS.myGun.forward * 1f, parasite.position + parasite.forward * 6f);
 			Common.sound.OnSound (3, 1.3f + 0.2f * UnityEngine.Random.value, myTransform.position);
 			cS.cargo_cur = UnityEngine.Mathf.Max (checked (cS.cargo_cur - 1), 0);
 			uS.state = State.Home;
-			((UnityEngine.Component)parasite.root).GetComponent<Parasite> ().KickBack ();
+			parasite.root.GetComponent<Parasite> ().KickBack ();
 		}
 	}
 
@@ -338,7 +338,7 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 							if (portalScript.offline) {
 								portalScript.Online ();
 								Common.tool.StartCoroutine_Auto (Common.tool.MeshColorFade (portalScript.myTransform.Find ("portal_panel"), UnityEngine.Color.white,
-										(float)0, 1f, 2f));
+										0f, 1f, 2f));
 							} else {
 								portalScript.StartCoroutine_Auto (portalScript.Charge ());
 							}
@@ -371,7 +371,7 @@ public class BrainBabe : UnityEngine.MonoBehaviour
 	{
 		uS.AnchorUpdate ();
 		uS.UnitUpdate ();
-		if ((bool)myBarScript && (bool)(UnityEngine.Object)myBarScript.t) {
+		if ((bool)myBarScript && (bool)myBarScript.t) {
 			// Cargo is scaled to a 0–100 percentage before the integer division. Example: 3 of 4
 			// gives 300 / 4 = 75. A cargo_max of 0 would divide by zero here.
 			Global.use.UiBarUpdate (myTransform, 0.4f, myBarScript, (float)(checked (cS.cargo_cur * 100) / cS.cargo_max), true);
