@@ -39,16 +39,16 @@ public class ButtonBar : MonoBehaviour
     {
         this.myTransform = base.transform;
         this.bars = RuntimeServices.NewArray(typeof(Transform), 3) as Transform[];
-        this.bars[0] = this.myTransform.Find("root/bar0") as Transform;
-        this.bars[1] = this.myTransform.Find("root/bar1") as Transform;
-        this.bars[2] = this.myTransform.Find("root/bar2") as Transform;
+        this.bars[0] = this.myTransform.Find("root/bar0");
+        this.bars[1] = this.myTransform.Find("root/bar1");
+        this.bars[2] = this.myTransform.Find("root/bar2");
 
-        foreach (Transform transform in this.bars)
+        foreach (Transform bar in this.bars)
         {
-            transform.renderer.enabled = false;
+            bar.renderer.enabled = false;
         }
 
-        this.buttonScript = (ButtonInit)((Transform)base.transform).GetComponent(typeof(ButtonInit));
+        this.buttonScript = (ButtonInit)base.transform.GetComponent(typeof(ButtonInit));
     }
 
     public virtual IEnumerator ResetBarBlink(bool _others)
@@ -79,9 +79,9 @@ public class ButtonBar : MonoBehaviour
 
     public virtual void HideBars()
     {
-        foreach (Transform transform in this.bars)
+        foreach (Transform bar in this.bars)
         {
-            this.HideBar(transform);
+            this.HideBar(bar);
         }
     }
 
@@ -179,10 +179,10 @@ public class ButtonBar : MonoBehaviour
 
     public virtual void Start()
     {
-        foreach (Transform transform in this.bars)
+        foreach (Transform bar in this.bars)
         {
             // Offsets are scaled by 1/8 and y is negated: (2, 3) gives (0.25, -0.375).
-            Common.tool.MeshCustom(transform, Color.white, new Vector2(this.vOffset_start.x / 8f, -this.vOffset_start.y / 8f));
+            Common.tool.MeshCustom(bar, Color.white, new Vector2(this.vOffset_start.x / 8f, -this.vOffset_start.y / 8f));
         }
     }
 

@@ -84,8 +84,7 @@ public class ButtonInit : MonoBehaviour
 			bool canMessage = true;
 			for (IEnumerator enumerator = Common.msg.messages.GetEnumerator(); enumerator.MoveNext(); )
 			{
-				object obj = enumerator.Current;
-				cMessage msg = (cMessage)obj;
+				cMessage msg = (cMessage)enumerator.Current;
 				if (msg.index == 16) canMessage = false;
 			}
 			if (canMessage) Common.msg.AddMessage(_index, " ");
@@ -505,10 +504,10 @@ public class ButtonInit : MonoBehaviour
 				// price check.
 				if (Global.use.clones < 3 && Common.tool.version == VersionType.Paid)
 				{
-					int meleeClonePrice = Global.use.GetClonePrice();
-					if (meleeClonePrice <= Global.use.bounty)
+					int clonePrice = Global.use.GetClonePrice();
+					if (clonePrice <= Global.use.bounty)
 					{
-						Global.use.bounty = Mathf.Max(0, Global.use.bounty - meleeClonePrice);
+						Global.use.bounty = Mathf.Max(0, Global.use.bounty - clonePrice);
 						Global.use.clones = Mathf.Min(3, Global.use.clones + 1);
 						Common.perks.CallClones();
 						root.BroadcastMessage("OnBounty");
@@ -930,10 +929,10 @@ public class ButtonInit : MonoBehaviour
 		{
 			// Positions are authored for a 1.5 aspect ratio and scaled horizontally to the HUD
 			// camera. At an aspect of 2.0, x = 3 becomes 4.
-			float posXoffset = myTransform.position.x * (Common.@object._hud.camera.aspect / 1.5f);
-			Vector3 vector = myTransform.position;
-			vector.x = posXoffset;
-			myTransform.position = vector;
+			float scaledX = myTransform.position.x * (Common.@object._hud.camera.aspect / 1.5f);
+			Vector3 position = myTransform.position;
+			position.x = scaledX;
+			myTransform.position = position;
 		}
 		if (buttonIndex == 1) if (!PlayerPrefs.HasKey("finishedTutorial") || PlayerPrefs.GetInt("finishedTutorial") == 0) { PlayerPrefs.DeleteKey("finishedTutorial"); isActive = false; } else if (PlayerPrefs.GetInt("portalIndex") < 2) canBlink = true; else canShake = false; else if (buttonIndex == 2) if (PlayerPrefs.GetInt("portalIndex") < 2) isActive = false; else canBlink = true; else if (buttonIndex == 3) { Common.perks.perkPoints = PlayerPrefs.GetInt("pl_perks"); if (Common.perks.perkPoints != 0) root.BroadcastMessage("ButtonEnable", 3); } else if (buttonIndex == 5) { if (!PlayerPrefs.HasKey("finishedTutorial") || PlayerPrefs.GetInt("finishedTutorial") == 0) canBlink = true; } else if (buttonIndex == 8) weaponIndex = (int)Mathf.Round(vOffset.x); else if (buttonIndex == 9) { if (!PlayerPrefs.HasKey("score")) isActive = false; } else if (buttonIndex == 11) { if (Common.tool.platform == Platform.iOS) Destroy(myTransform.gameObject); } else if (buttonIndex == 13) isActive = Common.@object.detailOn;
 		else if (buttonIndex == 14) isActive = Common.@object.musicOn;

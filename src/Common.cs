@@ -408,7 +408,7 @@ public class Common : MonoBehaviour
     /// SmoothStep. Example at t = 0.5: In ≈ 0.293, Out ≈ 0.707. Mathf.Lerp clamps t to 0..1, so the
     /// last frame's overshoot past 1 lands exactly on 1.
     /// </summary>
-    private float FadeEase (float t, EaseType easeType) => easeType != EaseType.None ? easeType != EaseType.In ? easeType != EaseType.Out ? Mathf.SmoothStep(0f, 1f, t) : Mathf.Lerp(0f, 1f, Mathf.Sin(t * 3.1415927f * 0.5f)) : Mathf.Lerp(0f, 1f, 1f - Mathf.Cos(t * 3.1415927f * 0.5f)) : t;
+    private float FadeEase (float t, EaseType easeType) => easeType != EaseType.None ? easeType != EaseType.In ? easeType != EaseType.Out ? Mathf.SmoothStep(0f, 1f, t) : Mathf.Lerp(0f, 1f, Mathf.Sin(t * Mathf.PI * 0.5f)) : Mathf.Lerp(0f, 1f, 1f - Mathf.Cos(t * Mathf.PI * 0.5f)) : t;
 
     private bool FadeCheckType (object mat)
     {

@@ -231,8 +231,7 @@ public class Global : MonoBehaviour
 
     public Global()
     {
-        float a = 1f;
-        this.megaXP = RuntimeServices.UnboxInt32(a);
+        this.megaXP = RuntimeServices.UnboxInt32(1f);
         this.aggro_timer = 2f;
         this.kills_step = 10;
         this.scoreMod = 0.5f;
@@ -326,10 +325,10 @@ public class Global : MonoBehaviour
             Color cColor = default(Color);
             this.spawnpoints = new cSpawnpoint[i];
             i = 0;
-            var enumerator0 = UnityRuntimeServices.GetEnumerator(group.transform);
-            while (enumerator0.MoveNext())
+            var childEnumerator = UnityRuntimeServices.GetEnumerator(group.transform);
+            while (childEnumerator.MoveNext())
             {
-                var child = (Transform) enumerator0.Current;
+                var child = (Transform) childEnumerator.Current;
                 script = (SpawnpointInit) child.GetComponent(typeof(SpawnpointInit));
                 if (!script.floating)
                 {
@@ -757,10 +756,10 @@ public class Global : MonoBehaviour
             Vector2 vFxOffset = new Vector2(_type, stepY + 2 * i);
             var fx = (GameObject)UnityEngine.Object.Instantiate(this.explosionFxPrefab, _pos, Quaternion.LookRotation(Common.@object._camera.position));
             Common.tool.MeshCustom(fx.transform, new Vector2(vFxOffset.x * 0.125f, -vFxOffset.y * 0.125f));
-            Vector2 v2 = UnityEngine.Random.insideUnitCircle * 5;
-            Vector3 v3 = new Vector3(v2.x, v2.y, 0).normalized;
-            v3 = fx.transform.TransformDirection(v3);
-            fx.transform.rotation = Quaternion.LookRotation(Common.@object._camera.position, v3);
+            Vector2 vRandom = UnityEngine.Random.insideUnitCircle * 5;
+            Vector3 vUp = new Vector3(vRandom.x, vRandom.y, 0).normalized;
+            vUp = fx.transform.TransformDirection(vUp);
+            fx.transform.rotation = Quaternion.LookRotation(Common.@object._camera.position, vUp);
             Common.tool.StartCoroutine_Auto(Common.tool.MeshColorFade(fx.transform, Color.white, 2f, 0, 0.4f));
             Common.tool.ScaleAndKill(fx.transform, _scale<=1f?1f:_scale, (_scale<=0.5f?0.5f:_scale)*(6.8f+i), 0.8f + i*0.2f);
             i = i + 1;
@@ -902,7 +901,7 @@ public class Global : MonoBehaviour
         if (angle > 0.1f)
         {
             vAngle -= Mathf.Sign(vDirection.y) * (angle <= _tracking ? angle : _tracking);
-            if (Mathf.Cos(vAngle * 0.017453292f) > Mathf.Cos(_limit * 0.017453292f))
+            if (Mathf.Cos(vAngle * Mathf.Deg2Rad) > Mathf.Cos(_limit * Mathf.Deg2Rad))
             {
                 Vector3 euler = _gun.localEulerAngles;
                 euler.x = vAngle;

@@ -16,7 +16,7 @@ public class HintHUD : MonoBehaviour
 	public IEnumerator ShowHint()
 	{
 		// hintIndex is 1-based; 0 means no hint, so hint 1 reads hints[0].
-		tm.text = Common.perks.hints[(int)(Common.@object.hintIndex-1)].description;
+		tm.text = Common.perks.hints[Common.@object.hintIndex-1].description;
 		yield return new WaitForSeconds(0.7f);
 		renderer.enabled = true;
 		// An empty hint leaves the renderer on at its current alpha without fading in.
@@ -29,11 +29,10 @@ public class HintHUD : MonoBehaviour
 		// With no hint, indexing hints[-1] would throw.
 		if (Common.@object.hintIndex == 0) yield break;
 		renderer.enabled = true;
-		tm.text = Common.perks.hints[(int)(Common.@object.hintIndex-1)].description;
+		tm.text = Common.perks.hints[Common.@object.hintIndex-1].description;
 		// Shows the hint at full alpha for one second, then fades over 0.3 seconds and clears it.
-		float a = alpha_max;
 		Color c = renderer.material.color;
-		c.a = a;
+		c.a = alpha_max;
 		renderer.material.color = c;
 		yield return new WaitForSeconds(1);
 		yield return Common.tool.StartCoroutine(Common.tool.FadeAlpha(renderer.material, alpha_max, 0f, 0.3f));

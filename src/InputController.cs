@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using NGUI = UnityEngine;
 using UnityScript.Lang;
 
 [Serializable]
@@ -40,7 +39,7 @@ public class InputController : MonoBehaviour {
 	public Vector3 vAccel_res;
 	[NonSerialized]
 	public int onTouch;
-	private float tempClamp = 16.0f;
+	private float deltaClamp = 16.0f;
 	private float clampCoeff = 2.0f;
 	private float resolutionCoeff;
 	[NonSerialized]
@@ -55,10 +54,10 @@ public class InputController : MonoBehaviour {
 	private Ray ray;
 	private Vector3 vTouchDelta = Vector3.zero;
 	/// <summary>
-	/// Caps each axis of a raw delta to ±tempClamp (16) so one large frame delta cannot dominate
+	/// Caps each axis of a raw delta to ±deltaClamp (16) so one large frame delta cannot dominate
 	/// the lerp.
 	/// </summary>
-	public virtual Vector3 GetClampedV3(Vector2 v2) { return new Vector3(Mathf.Clamp(v2.x, -tempClamp, tempClamp), Mathf.Clamp(v2.y, -tempClamp, tempClamp)); }
+	public virtual Vector3 GetClampedV3(Vector2 v2) { return new Vector3(Mathf.Clamp(v2.x, -deltaClamp, deltaClamp), Mathf.Clamp(v2.y, -deltaClamp, deltaClamp)); }
 	public virtual void GetOrientation () {
 	// landscapeLeft flips on each accepted change, so the screen only re-orients when the device
 	// turns to the opposite landscape side.

@@ -41,14 +41,13 @@ public class Map : MonoBehaviour
         // take a slot.
         foreach (Transform child in myTransform)
         {
-            Transform item = child;
-            if (item.tag == "Marker")
+            if (child.tag == "Marker")
             {
-                levels[i] = item;
+                levels[i] = child;
                 // Markers share a color in groups of five: indices 0 to 5 use colors[0], 6 to 10
                 // use colors[1], and index 26 uses colors[5].
-                Common.tool.MeshColor(item, colors[i - 1 >= 0 ? (i - 1) / 5 : 0]);
-                CreateFx(item, vOffset, colors[i - 1 >= 0 ? (i - 1) / 5 : 0]);
+                Common.tool.MeshColor(child, colors[i - 1 >= 0 ? (i - 1) / 5 : 0]);
+                CreateFx(child, vOffset, colors[i - 1 >= 0 ? (i - 1) / 5 : 0]);
                 i++;
             }
         }
@@ -123,7 +122,7 @@ public class Map : MonoBehaviour
 
     public void CheckLevel(Transform _t)
     {
-        for (var i = 0; i < 27; ++i)
+        for (var i = 0; i < nodesCount; ++i)
         {
             if (levels[i] == _t)
             {
@@ -224,20 +223,19 @@ public class Map : MonoBehaviour
         var beacon = GameObject.Find("beaconFX") ? GameObject.Find("beaconFX").transform : null;
         if (beacon)
         {
-            int rnd1, rnd2;
+            int rowOffset, quarterTurns;
             while (true)
             {
-                rnd1 = UnityEngine.Random.Range(0, 5);
-                rnd2 = UnityEngine.Random.Range(0, 4);
+                rowOffset = UnityEngine.Random.Range(0, 5);
+                quarterTurns = UnityEngine.Random.Range(0, 4);
 
-                // rnd2 is 0 to 3, so the beacon turns to 0, 90, 180 or 270 degrees.
-                var a = 90 * rnd2;
+                // quarterTurns is 0 to 3, so the beacon turns to 0, 90, 180 or 270 degrees.
                 var v = beacon.eulerAngles;
-                v.z = a;
+                v.z = 90 * quarterTurns;
                 beacon.eulerAngles = v;
 
-                // rnd1 is 0 to 4, so the y offset ranges from 3 to 7.
-                vOffset_res = new Vector2(6, 3 + rnd1);
+                // rowOffset is 0 to 4, so the y offset ranges from 3 to 7.
+                vOffset_res = new Vector2(6, 3 + rowOffset);
 
                 // Only the change from the previous offset is passed on. For example, (6,5)
                 // followed by (6,3) passes (0,-2), which becomes (0,0.25) after the division by 8

@@ -35,7 +35,7 @@ public class MarkerController : MonoBehaviour
 
 	private float sign;
 
-	private Vector3 vTest = Vector3.zero;
+	private Vector3 vDirectorOffset = Vector3.zero;
 
 	public void CameraSetHeight(int _sign)
 	{
@@ -129,11 +129,11 @@ public class MarkerController : MonoBehaviour
 				{
 					if(Common.input.dPadEnabled)
 					{						
-						vTest += (Vector3)vOffset;
+						vDirectorOffset += (Vector3)vOffset;
 
 						// Keeps the director within directorsLength (1.2) of the marker.
-						if(vTest.magnitude > directorsLength)
-						vTest = vTest.normalized*directorsLength;
+						if(vDirectorOffset.magnitude > directorsLength)
+						vDirectorOffset = vDirectorOffset.normalized*directorsLength;
 
 						Common.input.controllerRotation = 0f;
 					}
@@ -143,7 +143,7 @@ public class MarkerController : MonoBehaviour
 						vOffset = Vector2.zero;
 						// Without the d-pad, the director eases back to the centre at rate 14 and
 						// stops moving while game time is paused.
-						vTest = Vector3.Lerp(vTest, Vector3.zero, 14.0f* Common.tool.gameTimeScale * Time.deltaTime);
+						vDirectorOffset = Vector3.Lerp(vDirectorOffset, Vector3.zero, 14.0f* Common.tool.gameTimeScale * Time.deltaTime);
 					}
 				}
 			}
@@ -151,12 +151,12 @@ public class MarkerController : MonoBehaviour
 			else
 			{
 				vOffset = Vector2.zero;
-				vTest = Vector3.Lerp(vTest, Vector3.zero, 14.0f* Common.tool.gameTimeScale * Time.deltaTime);
+				vDirectorOffset = Vector3.Lerp(vDirectorOffset, Vector3.zero, 14.0f* Common.tool.gameTimeScale * Time.deltaTime);
 			}
 
 			// The 2D offset's y goes into z, so the director moves on the ground plane, slightly
 			// raised.
-			myDirector.localPosition = new Vector3(vTest.x, 0.2f, vTest.y);
+			myDirector.localPosition = new Vector3(vDirectorOffset.x, 0.2f, vDirectorOffset.y);
 			myTransform.position = Global.use._player.position;
 
 			Global.use.OrientOnSurface(onSurface, myTransform, myHeight_default, myTransform.TransformDirection(Vector3.forward));

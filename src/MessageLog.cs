@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using NGUI = UnityEngine;
 using UnityScript.Lang;
 
 [Serializable]

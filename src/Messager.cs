@@ -42,8 +42,7 @@ public class Messager : MonoBehaviour
 
 	public void AddMessage( int _index, string _add )
 	{
-		cMessage t = new cMessage( _index, _add );
-		messages.Add( t );
+		messages.Add( new cMessage( _index, _add ) );
 	}
 
 	public IEnumerator CheckMessages()
@@ -112,8 +111,8 @@ public class Messager : MonoBehaviour
 		ach_name.renderer.enabled = false;
 		ach_desc.renderer.enabled = false;
 
-		tm_name = ach_name.GetComponent<TextMesh>() as TextMesh;
-		tm_desc = ach_desc.GetComponent<TextMesh>() as TextMesh;
+		tm_name = ach_name.GetComponent<TextMesh>();
+		tm_desc = ach_desc.GetComponent<TextMesh>();
 
 		tm_name.text = "NAME";
 		tm_desc.text = "description";

@@ -15,9 +15,9 @@ public class PauseSplash : MonoBehaviour
 	
 	//////////////////////////////////////////
 
-	public IEnumerator OnPause(bool _b)
+	public IEnumerator OnPause(bool _pause)
 	{
-		if(_b)
+		if(_pause)
 		{
 			myTransform.renderer.enabled = true;
 			// Fading in is not awaited. Fading out is awaited, so the renderer is hidden only once

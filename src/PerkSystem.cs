@@ -139,56 +139,56 @@ public class PerkSystem : MonoBehaviour
 	/// </summary>
 	public virtual int OfferPerk()
 	{
-		int num;
+		int perkIndex;
 		if (perksToRoll.length != 0)
 		{
-			// Range with int arguments excludes the upper bound, so value is a valid index into
+			// Range with int arguments excludes the upper bound, so poolIndex is a valid index into
 			// the pool.
-			int value = UnityEngine.Random.Range(0, perksToRoll.length);
+			int poolIndex = UnityEngine.Random.Range(0, perksToRoll.length);
 			// The pool holds boxed ints pushed by InitPerks.
-			int result = RuntimeServices.UnboxInt32(perksToRoll[value]);
+			int result = RuntimeServices.UnboxInt32(perksToRoll[poolIndex]);
 			// The chosen perk is removed, so it is not offered twice before the next InitPerks
 			// call.
-			perksToRoll.RemoveAt(value);
-			num = result;
+			perksToRoll.RemoveAt(poolIndex);
+			perkIndex = result;
 		}
 		else
 		{
 			// Returns 0 (the root perk index) when nothing is left to offer. Callers must treat 0
 			// as "no perk".
-			num = 0;
+			perkIndex = 0;
 		}
-		return num;
+		return perkIndex;
 	}
 
 	public virtual void ResetPerks()
 	{
-		int num = 0;
+		int i = 0;
 		int length = perks.Length;
-		while (num < length)
+		while (i < length)
 		{
-			if (num != 0)
+			if (i != 0)
 			{
-				perks[num].active = 0;
+				perks[i].active = 0;
 			}
 			else
 			{
-				perks[num].active = 1;
+				perks[i].active = 1;
 			}
 			// The stored value is always 0 or 1 here, and it matches the active value just set.
-			PlayerPrefs.SetInt(RuntimeServices.op_Addition("perk_", num), (perks[num].active == 0) ? 0 : 1);
-			num = checked(num + 1);
+			PlayerPrefs.SetInt(RuntimeServices.op_Addition("perk_", i), (perks[i].active == 0) ? 0 : 1);
+			i = checked(i + 1);
 		}
 	}
 
 	public virtual void SavePerks()
 	{
-		int num = 0;
+		int i = 0;
 		int length = perks.Length;
-		while (num < length)
+		while (i < length)
 		{
-			PlayerPrefs.SetInt(RuntimeServices.op_Addition("perk_", num), perks[num].active);
-			num = checked(num + 1);
+			PlayerPrefs.SetInt(RuntimeServices.op_Addition("perk_", i), perks[i].active);
+			i = checked(i + 1);
 		}
 	}
 
@@ -202,12 +202,12 @@ public class PerkSystem : MonoBehaviour
 			ResetPerks();
 			return;
 		}
-		int num = 0;
+		int i = 0;
 		int length = perks.Length;
-		while (num < length)
+		while (i < length)
 		{
-			perks[num].active = PlayerPrefs.GetInt(RuntimeServices.op_Addition("perk_", num));
-			num = checked(num + 1);
+			perks[i].active = PlayerPrefs.GetInt(RuntimeServices.op_Addition("perk_", i));
+			i = checked(i + 1);
 		}
 	}
 
@@ -216,18 +216,18 @@ public class PerkSystem : MonoBehaviour
 		// The pool is rebuilt from scratch, so perks removed by OfferPerk return if they are still
 		// locked.
 		perksToRoll.Clear();
-		int num = 0;
+		int i = 0;
 		int length = perks.Length;
-		while (num < length)
+		while (i < length)
 		{
 			// A perk can be offered only if it is still locked and the perk it depends on is
 			// unlocked. The root perk is already active, so it never enters the pool. Grades
 			// within a stat unlock in order: grade II becomes available only after grade I.
-			if (perks[num].active == 0 && perks[perks[num].from].active != 0)
+			if (perks[i].active == 0 && perks[perks[i].from].active != 0)
 			{
-				perksToRoll.Push(num);
+				perksToRoll.Push(i);
 			}
-			num = checked(num + 1);
+			i = checked(i + 1);
 		}
 	}
 

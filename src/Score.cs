@@ -140,13 +140,13 @@ public class Score : MonoBehaviour {
     }
 
     IEnumerator ShowScore () {
-        GameObject tempScore = null;
+        GameObject scoreRow = null;
         for (int i = 0; i < num_of_scores; i++) {
             // Zero points ends the list, since sorted scores place every empty slot after the real
             // ones.
             if (scores[i].points == 0) break; // no scores left
-            tempScore = (GameObject)Instantiate (scorePrefab, Vector3.zero, Quaternion.identity);
-            Transform t = tempScore.transform;
+            scoreRow = (GameObject)Instantiate (scorePrefab, Vector3.zero, Quaternion.identity);
+            Transform t = scoreRow.transform;
             t.parent = myTransform;
             t.position = new Vector3 (cStartPos.x, cStartPos.y - i * scoreSpacing, cStartPos.z);
             
@@ -193,9 +193,9 @@ public class Score : MonoBehaviour {
             // down the sheet.
             tool.MeshCustom (sc_icon , new Vector2 (vOffset.x / 8, -vOffset.y / 8));
             if (i == activeScore) {
-                StartCoroutine(Shaker(tempScore));
+                StartCoroutine(Shaker(scoreRow));
             } else {
-                tempScore.transform.localScale = new Vector3 (0.86f, 0.86f, 1);
+                scoreRow.transform.localScale = new Vector3 (0.86f, 0.86f, 1);
             }
         }
         yield return new WaitForSeconds (1);

@@ -133,16 +133,16 @@ public class SoundManager : MonoBehaviour {
 
     public void Play3DSound (int _index, float _pitch, float _volume, Vector3 _pos) {
         if (!sounds[_index]) return;
-        GameObject gameObject = new GameObject("One shot audio");
-        gameObject.transform.position = _pos;
-        AudioSource audioSource = (AudioSource)gameObject.AddComponent(typeof(AudioSource));
+        GameObject oneShot = new GameObject("One shot audio");
+        oneShot.transform.position = _pos;
+        AudioSource audioSource = (AudioSource)oneShot.AddComponent(typeof(AudioSource));
         audioSource.clip = sounds[_index];
         audioSource.volume = _volume;
         audioSource.pitch = _pitch;
         audioSource.Play();
         // The object is removed after the clip's length divided by pitch; at pitch 2 a 1 second
         // clip lives 0.5 seconds.
-        Object.Destroy(gameObject, audioSource.clip.length / _pitch);
+        Object.Destroy(oneShot, audioSource.clip.length / _pitch);
     }
 
 	void Awake () {

@@ -91,7 +91,7 @@ public class SpawnerInit : MonoBehaviour
 					}
 		
 		// Spawning is held off during the settle delay and until nodes exist, then restored.
-		var vTemp = isActive;
+		var wasActive = isActive;
 		isActive = false;
 		yield return new WaitForSeconds(0.4f);
 		myTransform.position = Global.use.PointOnGround(myTransform.position, Common.@object._world.position, 0.5f);
@@ -100,7 +100,7 @@ public class SpawnerInit : MonoBehaviour
 		if(!motherSpawner)
 			GetNodeList();
 		
-		isActive = vTemp;
+		isActive = wasActive;
 
 		StartCoroutine(SpawnCounter());
 	}
@@ -138,8 +138,7 @@ public class SpawnerInit : MonoBehaviour
 			motherScript = motherSpawner.GetComponent(typeof(SpawnerInit)) as SpawnerInit;
 		
 		// final init for numOfLiveChilds_res
-		int temp = progressiveSpawner ? numOfChildsAtStart : numOfLiveChilds;
-		numOfLiveChilds_res = temp;
+		numOfLiveChilds_res = progressiveSpawner ? numOfChildsAtStart : numOfLiveChilds;
 
 		childs = new ArrayList();
 		childsSpawned = 0;
@@ -278,11 +277,11 @@ public class SpawnerInit : MonoBehaviour
 				
 			if(childs.Count != 0)
 			{
-				foreach(GameObject obj in childs)
+				foreach(GameObject child in childs)
 				{
-					if(obj.CompareTag("Corpse"))
+					if(child.CompareTag("Corpse"))
 					{
-						child_cur = obj;
+						child_cur = child;
 						return child_cur;
 					}
 				}
@@ -295,7 +294,7 @@ public class SpawnerInit : MonoBehaviour
 		if(progressiveSpawner)
 		{
 			// final calc for numOfLiveChilds_res
-			numOfChilds_cur = (int)Mathf.Min(numOfChilds_cur + progressiveStep, numOfLiveChilds); // allow progressive spawn to cur, but not over the max
+			numOfChilds_cur = Mathf.Min(numOfChilds_cur + progressiveStep, numOfLiveChilds); // allow progressive spawn to cur, but not over the max
 			numOfLiveChilds_res = numOfChilds_cur;
 		}
 		else

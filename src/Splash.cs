@@ -54,10 +54,10 @@ public class Splash : MonoBehaviour
 	{
 		help_screen = GameObject.Find("help_screen");
 		
-		float aspect = 0.6f*Common.@object._hud.camera.aspect/1.5f;
+		float scaleX = 0.6f*Common.@object._hud.camera.aspect/1.5f;
 		
 		Vector3 scale = help_screen.transform.localScale;
-		scale.x = aspect;
+		scale.x = scaleX;
 		help_screen.transform.localScale = scale;
 		
 		// States 1 and 2 pick the help or info texture. State 0 closes the overlay. State 3 shows
@@ -110,7 +110,7 @@ public class Splash : MonoBehaviour
 		}
 	}
 	
-	public IEnumerator Fader(int flag)
+	public IEnumerator Fader(int _fadeIn)
 	{
 		// After a death, the death texture and the slower 2 s fade are used. Otherwise the fade
 		// takes 1 s.
@@ -129,7 +129,7 @@ public class Splash : MonoBehaviour
 		
 		Common.@object.onFading = true;		
 
-		if(flag != 0)
+		if(_fadeIn != 0)
 		{
 			// Because the upper bound is excluded, hintIndex runs from 1 to hints.Length.
 			Common.@object.hintIndex = UnityEngine.Random.Range(1, Common.perks.hints.Length+1);
@@ -188,10 +188,10 @@ public class Splash : MonoBehaviour
 		
 		fx_screen = GameObject.Find("pf_fx_screen");
 		
-		float aspect = fx_screen.transform.localScale.x*(Common.@object._hud.camera.aspect/1.5f);
+		float scaleX = fx_screen.transform.localScale.x*(Common.@object._hud.camera.aspect/1.5f);
 		
 		Vector3 scale = fx_screen.transform.localScale;
-		scale.x = aspect;
+		scale.x = scaleX;
 		fx_screen.transform.localScale = scale;
 	}
 	

@@ -33,9 +33,7 @@ public class StructureInit : MonoBehaviour {
 	public virtual void EventCheck(GameEventType _type) {
 		// Nothing to dispatch when no events are configured.
 		if (cS.events.Length == 0) return;
-		cEvent eventItem;
-		foreach (var eventItemLoopVar in cS.events) {
-			eventItem = eventItemLoopVar;
+		foreach (cEvent eventItem in cS.events) {
 			if (eventItem.type == _type) Global.use.OnEvent(cS, eventItem.action);
 		};
 	}

@@ -10,9 +10,9 @@ public class TankStatus : MonoBehaviour
 {
     private TextMesh tm;
 
-    private UnitInit p;
+    private UnitInit uS;
 
-    private kb c;
+    private kb cS;
 
     private Transform myTransform;
 
@@ -27,8 +27,8 @@ public class TankStatus : MonoBehaviour
     /// </summary>
     public virtual void Start()
     {
-        p = (UnitInit)Global.use._player.GetComponent(typeof(UnitInit));
-        c = (kb)Global.use._player.GetComponent(typeof(kb));
+        uS = (UnitInit)Global.use._player.GetComponent(typeof(UnitInit));
+        cS = (kb)Global.use._player.GetComponent(typeof(kb));
     }
 
     public virtual void Update()
@@ -36,7 +36,7 @@ public class TankStatus : MonoBehaviour
         // Each label is padded to nine characters so the values line up in one column. Adding a
         // line means adding one label and one value pair to the nested concatenation, in the order
         // shown.
-        tm.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("Health   ", c.health_cur), "/"), c.health_max), "\nRegen    "), c.hp_regen_rate), "\nSpd MAX  "), p.mySpeed_max), "\nSpd CUR  "), p.mySpeed_cur), "\nAgility  "), p.myAgility), "\nCargo    "), c.cargo_max), "\nKills    "), Global.use.kills), "\nRank     "), Global.use.rank), "\nLevel    "), c.level), "\nAggro    "), c.aggro), "\nAttacked "), c.attacked), "\nRage     "), Global.use.rage_speed), "\nTracking "), p.trackingSpeed);
+        tm.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("Health   ", cS.health_cur), "/"), cS.health_max), "\nRegen    "), cS.hp_regen_rate), "\nSpd MAX  "), uS.mySpeed_max), "\nSpd CUR  "), uS.mySpeed_cur), "\nAgility  "), uS.myAgility), "\nCargo    "), cS.cargo_max), "\nKills    "), Global.use.kills), "\nRank     "), Global.use.rank), "\nLevel    "), cS.level), "\nAggro    "), cS.aggro), "\nAttacked "), cS.attacked), "\nRage     "), Global.use.rage_speed), "\nTracking "), uS.trackingSpeed);
     }
 
     public virtual void Main()

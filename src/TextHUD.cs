@@ -13,7 +13,7 @@ public class TextHUD : MonoBehaviour
     {
         // Each weapon has three consecutive entries in Common.perks.weapons, one per upgrade
         // level, so weapon 2 starts at entry 6.
-        int _index2 = _index * 3;
+        int firstEntry = _index * 3;
         int _level = Global.use.weaponStatus[_index];
 
         // Level 0 means not installed, so the text shows the first entry with the price of buying
@@ -22,11 +22,11 @@ public class TextHUD : MonoBehaviour
         {
             if (Common.tool.localization == Localization.English)
             {
-                StartCoroutine(OnShowText(Common.perks.weapons[_index2].name, "Not installed.\nGet it NOW for " + Common.perks.weapons[_index2].price + " points only!"));
+                StartCoroutine(OnShowText(Common.perks.weapons[firstEntry].name, "Not installed.\nGet it NOW for " + Common.perks.weapons[firstEntry].price + " points only!"));
             }
             else
             {
-                StartCoroutine(OnShowText(Common.perks.weapons[_index2].name, Common.perks.strings[3] + Common.perks.weapons[_index2].price + Common.perks.strings[4]));
+                StartCoroutine(OnShowText(Common.perks.weapons[firstEntry].name, Common.perks.strings[3] + Common.perks.weapons[firstEntry].price + Common.perks.strings[4]));
             }
         }
         else
@@ -35,19 +35,19 @@ public class TextHUD : MonoBehaviour
             // description is shown.
             if (_level == 3)
             {
-                StartCoroutine(OnShowText(Common.perks.weapons[_index2 + _level - 1].name, Common.perks.weapons[_index2 + _level - 1].description + Common.perks.strings[7]));
+                StartCoroutine(OnShowText(Common.perks.weapons[firstEntry + _level - 1].name, Common.perks.weapons[firstEntry + _level - 1].description + Common.perks.strings[7]));
             }
             else
             {
                 if (Common.tool.localization == Localization.English)
                 {
-                    // The current level's entry is _index2 + _level - 1 and the next level's price
-                    // is at _index2 + _level; for weapon 1 at level 1 that is entries 3 and 4.
-                    StartCoroutine(OnShowText(Common.perks.weapons[_index2 + _level - 1].name, Common.perks.weapons[_index2 + _level - 1].description + "\nUpgrade for " + Common.perks.weapons[_index2 + _level].price + " points."));
+                    // The current level's entry is firstEntry + _level - 1 and the next level's price
+                    // is at firstEntry + _level; for weapon 1 at level 1 that is entries 3 and 4.
+                    StartCoroutine(OnShowText(Common.perks.weapons[firstEntry + _level - 1].name, Common.perks.weapons[firstEntry + _level - 1].description + "\nUpgrade for " + Common.perks.weapons[firstEntry + _level].price + " points."));
                 }
                 else
                 {
-                    StartCoroutine(OnShowText(Common.perks.weapons[_index2 + _level - 1].name, Common.perks.weapons[_index2 + _level - 1].description + Common.perks.strings[5] + Common.perks.weapons[_index2 + _level].price + Common.perks.strings[6]));
+                    StartCoroutine(OnShowText(Common.perks.weapons[firstEntry + _level - 1].name, Common.perks.weapons[firstEntry + _level - 1].description + Common.perks.strings[5] + Common.perks.weapons[firstEntry + _level].price + Common.perks.strings[6]));
                 }
             }
         }
