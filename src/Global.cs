@@ -231,7 +231,7 @@ public class Global : MonoBehaviour
 
     public Global()
     {
-        this.megaXP = RuntimeServices.UnboxInt32(1f);
+        this.megaXP = 1;
         this.aggro_timer = 2f;
         this.kills_step = 10;
         this.scoreMod = 0.5f;
@@ -248,9 +248,9 @@ public class Global : MonoBehaviour
         this.qGlow = Quaternion.Euler(new Vector3(20, 0, 0));
         this.rankQuota = 0.2f;
         this.cameraHeight_focus = 7f;
-        this.layerMask = RuntimeServices.UnboxInt32(256);
+        this.layerMask = 256;
         this.vPlayerStartPos = Vector3.zero;
-        this.enableMove = RuntimeServices.UnboxInt32(1);
+        this.enableMove = 1;
     }
 
     public virtual System.Collections.IEnumerator dPad(Transform _t)
